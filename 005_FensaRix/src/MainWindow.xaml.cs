@@ -20,5 +20,16 @@ namespace FensaRix
             this.Top = this.Top + e.VerticalChange;
         }
 
+        // The window has no frame of its own, so these two buttons are its only minimise and close.
+        private void MinimizeMainWindow_Click(object sender, RoutedEventArgs e)
+        {
+            this.WindowState = WindowState.Minimized;
+        }
+
+        private void CloseMainWindow_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
     }
 }
