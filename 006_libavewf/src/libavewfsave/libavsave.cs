@@ -9,7 +9,7 @@ namespace libavewfsave
     /// <summary>
     /// Zusammenfassender Beschreibung für libavsave.
     /// </summary>
-    public class libavsave : IDisposable
+    public partial class libavsave : IDisposable
     {
         
         public event EventHandler ProgressUpdate;
@@ -144,7 +144,7 @@ namespace libavewfsave
             return "No Intel Optimization.\n\r";
         }
 
-        public ValueType GetIntelAcceleration()
+        public int GetIntelAcceleration()
         {
             return 0;
         }
