@@ -14,9 +14,7 @@ internal partial class Module1 {
     /// makes the marshaller save the native error code after every call.
     /// </summary>
     [SuppressUnmanagedCodeSecurity]
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void* malloc(uint p0);
+    internal static unsafe partial void* malloc(uint p0);
 
     [SuppressUnmanagedCodeSecurity]
     [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -40,9 +38,7 @@ internal partial class Module1 {
     /// The @ is needed because new is a C# keyword.
     /// </summary>
     [SuppressUnmanagedCodeSecurity]
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void* @new(uint p0);
+    internal static unsafe partial void* @new(uint p0);
 
     [SuppressUnmanagedCodeSecurity]
     [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -70,9 +66,7 @@ internal partial class Module1 {
     internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
     [SuppressUnmanagedCodeSecurity]
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void delete(void* p0);
+    internal static unsafe partial void delete(void* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -470,9 +464,8 @@ internal partial class Module1 {
     internal static extern unsafe bool afv(opencvewf.PluginIMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool afw(opencvewf.PluginIMState* p0);
+    internal static unsafe partial bool afw(opencvewf.PluginIMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]

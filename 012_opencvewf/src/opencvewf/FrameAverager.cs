@@ -185,6 +185,60 @@ namespace opencvewf
 			PInvokes.FrameAveragerFilterThumb(Plugin);
 		}
 
+		/// <summary>
+		/// Opens the video for the native half, which reads its frame rate into 0x24 and its frame
+		/// count and length for the thumb events. The name is kept for AverageThumb, which reads the
+		/// frames again. The only caller passes 0 for Mode, and nothing reads it.
+		/// </summary>
+		public unsafe void FrameAveragerInit(string file, int Mode)
+		{
+			this.VideoFileName = file;
+			PInvokes.FrameAveragerInit(file, Plugin);
+		}
+
+		/// <summary>
+		/// Averages frames from Begin percent of the video: Frames of them, or all up to End percent
+		/// when Frames is 0. A box with a width and height (x, y, w, h) is cut from each frame; zeros
+		/// keep the whole frame. Slot 0x0 gets a new root as in GetThumb, the request is stored from
+		/// 0x58 and 0x9C, and the native half raises AverageFrameUpdated after each frame.
+		/// </summary>
+		public unsafe void AverageThumb(int Frames, int Begin, int End, int x, int y, int w, int h)
+		{
+			EventHandlerRoot* rootPtr = (EventHandlerRoot*)PInvokes.op_New(4u);
+			EventHandlerRoot* handlerRoot;
+
+			try
+			{
+				if (rootPtr != null)
+				{
+					GCHandle target = GCHandle.Alloc(this.saveeventhandler);
+					IntPtr ptr = GCHandle.ToIntPtr(target);
+					(*(void**)rootPtr) = ptr.ToPointer();
+					handlerRoot = rootPtr;
+				}
+				else
+				{
+					handlerRoot = null;
+				}
+			}
+			catch
+			{
+				PInvokes.op_Delete(rootPtr);
+				throw;
+			}
+			*(EventHandlerRoot**)Plugin = handlerRoot;
+
+			*((int*)Plugin + 22 /* Class field offset: 0x58*/) = Frames;
+			*((int*)Plugin + 23 /* Class field offset: 0x5C*/) = Begin;
+			*((int*)Plugin + 24 /* Class field offset: 0x60*/) = End;
+			*((int*)Plugin + 39 /* Class field offset: 0x9C*/) = x;
+			*((int*)Plugin + 40 /* Class field offset: 0xA0*/) = y;
+			*((int*)Plugin + 41 /* Class field offset: 0xA4*/) = w;
+			*((int*)Plugin + 42 /* Class field offset: 0xA8*/) = h;
+
+			PInvokes.FrameAveragerAverageThumb(this.VideoFileName, Plugin);
+		}
+
 		public unsafe void InvokeThumbFrameUpdate()
 		{
 			// The sender is what GetGCHandleTarget returns for slot 0x0, the root set by the
