@@ -94,6 +94,7 @@ namespace libavewfPlay
             {
                 SinglePlayer = false;
                 PlayerControlViewModel2(Convert.ToInt32(StartArgs[1]), Convert.ToInt32(StartArgs[2]), Convert.ToInt32(StartArgs[3]), StartArgs[4], Convert.ToInt64(StartArgs[5]), Convert.ToInt32(StartArgs[6]));
+                return;
             }
 
             // Six arguments: item ID, width, height, file path, duration, position ID. Both this
@@ -177,7 +178,7 @@ namespace libavewfPlay
             if(!SinglePlayer){
 
                 // Get Snap Directory from Registry
-                RegistryKey rk1 = Registry.CurrentUser.OpenSubKey("Software\\Eyewitness Forensic Software\\Forensic Video Report 5.0");
+                RegistryKey rk1 = Registry.CurrentUser.OpenSubKey("Software\\Contoso Imaging\\Forensic Video Report 5.0");
                 if (rk1 != null)
                 {
                     try

@@ -29,6 +29,29 @@ namespace libavewfPlay
 			this.Top = this.Top + e.VerticalChange;
 		}
 
+		// The view model is set as DataContext after the window is built, so these handlers look it
+		// up when the event comes and hand the event on to its member of the same purpose.
+		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			PlayerControlViewModel viewModel = DataContext as PlayerControlViewModel;
+			if (viewModel != null)
+				viewModel.WindowClosing(sender, e);
+		}
+
+		private void ThumbDrag_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			PlayerControlViewModel viewModel = DataContext as PlayerControlViewModel;
+			if (viewModel != null)
+				viewModel.WindowMaximizeDoubleClick(sender, e);
+		}
+
+		private void PGd3D_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			PlayerControlViewModel viewModel = DataContext as PlayerControlViewModel;
+			if (viewModel != null)
+				viewModel.D3DProgressClicked(sender, e);
+		}
+
 		private void Window_StateChanged_1(object sender, EventArgs e)
 		{
 			if (this.WindowState == WindowState.Maximized)
