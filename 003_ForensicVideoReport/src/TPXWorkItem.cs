@@ -1,11 +1,6 @@
-using AlphaChiTech.Threading;
 using System;
 using System.Windows.Forms;
 using System.Data.SQLite;
-using Ewf.Core;
-using FAU.DiscImage;
-using FAU;
-using Be.IO;
 using System.Runtime.ExceptionServices;
 using System.Diagnostics;
 

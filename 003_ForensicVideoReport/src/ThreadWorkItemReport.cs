@@ -4,10 +4,10 @@ using System.IO;
 using System.Diagnostics;
 using System.Threading;
 using System.Reflection;
-using PdfSharp.Pdf;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using PdfSharpCore.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using Forensic_Video_Report.DataAccess;
 using Forensic_Video_Report.MediaInfoLib;
 using Forensic_Video_Report.PDFLib;
@@ -365,7 +365,7 @@ namespace Forensic_Video_Report {
             DataView dvVideoContainer;
             DataView dvVideoVideo;
             DataView dvVideoAudio;
-            MigraDoc.DocumentObjectModel.Shapes.Image headerpicture;
+            MigraDocCore.DocumentObjectModel.Shapes.Image headerpicture;
 
             // CreatePage reloads both tables, so the document reflects the database at build time
             // even when called on its own.
@@ -1060,16 +1060,16 @@ namespace Forensic_Video_Report {
             if (_TrialMode) {
                 // The watermark is placed in the primary header so it repeats on every page that
                 // uses that header. It is positioned relative to the margin at the top centre.
-                MigraDoc.DocumentObjectModel.Shapes.TextFrame TrialText = section.Headers.Primary.AddTextFrame();
+                MigraDocCore.DocumentObjectModel.Shapes.TextFrame TrialText = section.Headers.Primary.AddTextFrame();
                 Paragraph txt = TrialText.AddParagraph("Trial\r\nVersion\r\nTrial\r\nVersion");
                 txt.Format.Font.Size = 80;
                 txt.Format.Font.Bold = true;
                 txt.Format.Font.Color = Color.FromCmyk(0, 0, 0, 14);
                 txt.Format.Alignment = ParagraphAlignment.Center;
-                TrialText.Top = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Top;
-                TrialText.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Center;
-                TrialText.RelativeHorizontal = MigraDoc.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
-                TrialText.RelativeVertical = MigraDoc.DocumentObjectModel.Shapes.RelativeVertical.Margin;
+                TrialText.Top = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Top;
+                TrialText.Left = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Center;
+                TrialText.RelativeHorizontal = MigraDocCore.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
+                TrialText.RelativeVertical = MigraDocCore.DocumentObjectModel.Shapes.RelativeVertical.Margin;
             }
         }
 
@@ -1110,7 +1110,7 @@ namespace Forensic_Video_Report {
                         }
 
                         row.Cells[i].AddParagraph(PictureCounter.ToString());
-                        MigraDoc.DocumentObjectModel.Shapes.Image header;
+                        MigraDocCore.DocumentObjectModel.Shapes.Image header;
                         Byte[] pict = (byte[])FramesPictures.Rows[ThetruePos]["frame"];
                         MemoryStream ms = new MemoryStream(pict, false);
                         ms.Position = 0;

@@ -8,7 +8,7 @@ using System.Data.SqlClient;
 using System.Windows.Threading;
 using System.Threading;
 using Forensic_Video_Report.Properties;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using System.Windows.Media.Imaging;
 using System.Security.Cryptography;
 using System.Security.AccessControl;
@@ -16,10 +16,11 @@ using System.Security.Principal;
 using System.Runtime.InteropServices;
 using System.Globalization;
 
-using ExifDoc = MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using ExifDoc = MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using Forensic_Video_Report.MediaInfoLib;
 using Forensic_Video_Report.ViewModel;
+using libavewfPlay;
 using System.Windows;
 using System.IO.Pipes;
 

@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using System.Data;
 using System.IO;
 using System.Windows;
-using Forensic_Video_Report.Data;
 using Forensic_Video_Report.Model;
 using System.Threading;
 

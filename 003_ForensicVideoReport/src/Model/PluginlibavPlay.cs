@@ -4,6 +4,7 @@ using System.Runtime.ExceptionServices;
 using Forensic_Video_Report.Properties;
 using System.Diagnostics;
 using System.Windows.Input;
+using libavewfPlay;
 
 namespace Forensic_Video_Report.Model
 {
