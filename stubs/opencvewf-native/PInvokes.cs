@@ -6,7 +6,7 @@
 //   the plainest version of each OpenCV operation is computed here).
 // - MotionDetector* and MotionDeblurDeblurThumb: they work on the video or image that
 //   MotionDetectorInit or SetDeblurThumb would open; those members belong to callers outside this
-//   build, so nothing is open and the call fails as the native half did without input.
+//   build, so nothing is open and the call throws InvalidOperationException.
 using System;
 using System.Runtime.InteropServices;
 
