@@ -74,7 +74,7 @@ namespace ForensicVideoReport.Tests
         private readonly List<Bitmap> _filtered = new List<Bitmap>();
         // Progress, ProgressMax, duration and currentposition as each event gave them.
         private readonly List<int[]> _events = new List<int[]>();
-        private int _brightness, _rotation, _crop, _x, _y, _w, _h;
+        private int _brightness, _rotation, _deinterlace, _crop, _x, _y, _w, _h;
 
         public FrameAveragerTests(FrameAveragerVideo video)
         {
@@ -112,7 +112,7 @@ namespace ForensicVideoReport.Tests
 
         private void SetParameter(FrameAverager fa)
         {
-            fa.FrameAveragerSetParameter(_brightness, 0, 100, _rotation, 0, 0, _crop, _x, _y, _w, _h);
+            fa.FrameAveragerSetParameter(_brightness, 0, 100, _rotation, _deinterlace, 0, _crop, _x, _y, _w, _h);
         }
 
         private byte[] LastFiltered()
@@ -172,6 +172,25 @@ namespace ForensicVideoReport.Tests
                 int to = (10 * FrameAveragerVideo.W + 15) * 3;
                 Assert.Equal(new[] { frame[from], frame[from + 1], frame[from + 2] }, new[] { turned[to], turned[to + 1], turned[to + 2] });
                 Assert.NotEqual(frame, turned);
+
+                // Deinterlaced: each odd line repeats the even line above it.
+                _rotation = 0;
+                _deinterlace = 1;
+                SetParameter(fa);
+                fa.FilterThumb();
+                byte[] field = LastFiltered();
+                int row = FrameAveragerVideo.W * 3;
+                for (int y = 0; y < FrameAveragerVideo.H; y++)
+                    Assert.Equal(new ArraySegment<byte>(frame, (y & ~1) * row, row), new ArraySegment<byte>(field, y * row, row));
+
+                // CLAHE, as the view model turns it on with its default density and tile count.
+                _deinterlace = 0;
+                SetParameter(fa);
+                fa.FrameAveragerSetCLAHEParameter(1, 20, 8);
+                fa.FilterThumb();
+                byte[] equalised = LastFiltered();
+                Assert.Equal(frame.Length, equalised.Length);
+                Assert.NotEqual(frame, equalised);
             }
         }
 
