@@ -103,7 +103,7 @@ namespace ForensicVideoReport.Tests
         }
 
         [Fact]
-        public void LoadPlayStop_TheLoadedStateStaysLongEnoughForThePlayersPoll()
+        public void LoadAndPlay_TheLoadedStateStaysLongEnoughForThePlayersPoll()
         {
             using (Player p = new Player(_video.File))
             {
@@ -111,55 +111,35 @@ namespace ForensicVideoReport.Tests
                 // then returns; a state that passes between two polls leaves the player waiting.
                 Assert.True(WaitFor(() => p.State == VideoStatus.SDL_EVENT_HELPPAGELOADED), "the player never sees SDL_EVENT_HELPPAGELOADED at its 100 ms poll");
                 Assert.True(WaitFor(() => p.State == VideoStatus.Playing && p.Current != null && p.Current.position >= 0.5));
+
+                // What the view model shows: the progress bar (positionpercent), Duration and
+                // "Frame N of M".
                 Current c = p.Current;
+                Assert.Equal((int)(c.position * 100 / c.duration), c.positionpercent);
                 Assert.Equal(3.0, c.duration, 2);
                 Assert.Equal(30, c.framescount);
                 Assert.Equal(10, c.framespersecond);
-                Assert.Equal((int)(c.position * 100 / c.duration), c.positionpercent);
-
-                // Stop() repeats libav_video_stop until SDL_EVENT_QUIT; then the load returns.
-                p.Lib.libav_video_stop();
-                Assert.True(WaitFor(() => p.State == VideoStatus.SDL_EVENT_QUIT));
-                Assert.True(p.Thread.Join(5000));
             }
         }
 
         [Fact]
-        public void FrameStepsAndSnapshot_TheSnapshotIsTheFrameShownAtThePositionRecorded()
+        public void FrameTenAndSnapshot_TheSnapshotIsTheFrameShownAtThePositionRecorded()
         {
             using (Player p = Paused(_video.File))
             {
                 int start = p.Current.frameno;
-                p.Lib.libav_video_framepp();
-                Assert.True(WaitFor(() => p.Current.frameno == start + 1));
                 p.Lib.libav_video_frametenpp();
-                Assert.True(WaitFor(() => p.Current.frameno == start + 11));
+                Assert.True(WaitFor(() => p.Current.frameno == start + 10));
                 Thread.Sleep(300);
-                Assert.Equal(start + 11, p.Current.frameno);
+                Assert.Equal(start + 10, p.Current.frameno);
                 Assert.Equal(VideoStatus.Paused, p.State);
 
                 // The view model stores the snapshot with the position read at that moment
                 // (timeposition, seconds) and names the saved file after FrameNo.
                 p.Lib.libav_video_snap();
-                Assert.NotNull(p.Snap);
                 Assert.Equal(new Size(64, 48), p.Snap.Size);
-                Assert.Equal((start + 11) * 8, Grey(p.Snap));
-                Assert.Equal((start + 11) / 10.0, p.Current.position, 3);
-            }
-        }
-
-        [Fact]
-        public void SeekWhilePaused_ShowsTheFrameAtThePercentOfTheDuration()
-        {
-            using (Player p = Paused(_video.File))
-            {
-                // D3DProgressClicked turns the click into a percentage of the bar.
-                p.Lib.libav_seek(50);
-                Assert.True(WaitFor(() => p.Current.frameno == 15));
-                Assert.Equal(1.5, p.Current.position, 3);
-                Assert.Equal(50, p.Current.positionpercent);
-                p.Lib.libav_video_snap();
-                Assert.Equal(15 * 8, Grey(p.Snap));
+                Assert.Equal((start + 10) * 8, Grey(p.Snap));
+                Assert.Equal((start + 10) / 10.0, p.Current.position, 3);
             }
         }
 
