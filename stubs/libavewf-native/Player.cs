@@ -10,6 +10,9 @@ using libavewf;
 
 internal static unsafe partial class Module1
 {
+	/// <summary>How long SDL_EVENT_HELPPAGELOADED stands before playing starts, in ms.</summary>
+	private const int LoadedStateHold = 300;
+
 	/// <summary>Guards the frame block while it is written or copied.</summary>
 	public static readonly object PlayerFrameLock = new object();
 
@@ -38,6 +41,8 @@ internal static unsafe partial class Module1
 			@is->pixels = Key(av_mallocz(size));
 		}
 		SetStatus(@is, owner, VideoStatus.SDL_EVENT_HELPPAGELOADED);
+		// The player polls for the loaded state every 100 ms: it is held long enough to be seen.
+		Thread.Sleep(LoadedStateHold);
 		SetStatus(@is, owner, VideoStatus.PLAY);
 
 		byte[] buffer = new byte[size];
