@@ -341,6 +341,22 @@ namespace FenreVik
             ((MainWindowViewModel)Application.Current.MainWindow.DataContext).IsCrop = false;
         }
 
+        // The window's Loaded and Closing and the position bar's click go to the view model.
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((MainWindowViewModel)this.DataContext).WindowLoaded(sender, e);
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            ((MainWindowViewModel)this.DataContext).WindowClosing(sender, e);
+        }
+
+        private void PGd3D_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ((MainWindowViewModel)this.DataContext).VideoPositionClicked(sender, e);
+        }
+
         private void RotationSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             this.DisableRectangle();

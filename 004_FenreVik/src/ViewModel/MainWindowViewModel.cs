@@ -24,6 +24,7 @@ using System.Windows.Forms;
 using PluginDescriptionModule;
 
 using opencvewf;
+using libavewfPlay;
 using System.Windows.Controls;
 
 
