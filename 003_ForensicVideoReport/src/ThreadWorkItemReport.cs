@@ -96,7 +96,7 @@ namespace Forensic_Video_Report {
                 Document document = CreateDocument();
 
                 // Create a renderer for PDF that uses Unicode font encoding.
-                PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer(true, PdfFontEmbedding.Default);
+                PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer(true);
 
                 // Set the MigraDoc document.
                 pdfRenderer.Document = document;

@@ -1838,7 +1838,7 @@ namespace Forensic_Video_Report.DataAccess
                         // holds the sortable ToBinary value used by every range query.
                         _sqlite_cmd.Parameters.AddWithValue("@timestamp", string.Format("{0:HH:mm:ss.fff}", Frame.TimeStamp));
                         Frame.bFrame.Save(streambuffer, System.Drawing.Imaging.ImageFormat.Jpeg);
-                        _sqlite_cmd.Parameters.AddWithValue("@Frame", streambuffer.GetBuffer());
+                        _sqlite_cmd.Parameters.AddWithValue("@frame", streambuffer.GetBuffer());
                         _sqlite_cmd.Parameters.AddWithValue("@Comment", Frame.PluginDescription);
                         _sqlite_cmd.Parameters.AddWithValue("@timeposition", Frame.TimeStamp.ToBinary());
 

@@ -72,7 +72,7 @@ namespace Forensic_Video_Report.MediaInfoLib
         public abstract class MediaInfoTable<TRow> : TypedTable<TRow> where TRow : MediaInfoRow
         {
             protected MediaInfoTable(string TableName)
-                : base(TableName, TextColumn("Key"), TextColumn("Name"), TextColumn("Value"), new DataColumn("Set", typeof(bool)) { DefaultValue = true })
+                : base(TableName, TextColumn("Key"), TextColumn("Name"), TextColumn("Value"), new DataColumn("Set", typeof(bool)))
             {
             }
         }

@@ -41,12 +41,9 @@ namespace Forensic_Video_Report.MediaInfoLib
             return (DataRow)Activator.CreateInstance(typeof(TRow), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { builder }, null);
         }
 
-        /// <summary>
-        /// A column of text that is empty, not null, when the XML leaves it out.
-        /// </summary>
         protected static DataColumn TextColumn(string Name)
         {
-            return new DataColumn(Name, typeof(string)) { DefaultValue = "" };
+            return new DataColumn(Name, typeof(string));
         }
     }
 }

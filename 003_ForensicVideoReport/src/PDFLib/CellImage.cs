@@ -18,7 +18,7 @@ namespace Forensic_Video_Report.PDFLib
 
         /// <summary>
         /// The bytes are copied, so the stream stays where it is and can be read again by the
-        /// caller.
+        /// caller. The picture is written into the PDF as JPEG at the highest quality.
         /// </summary>
         public static MigraDocCore.DocumentObjectModel.Shapes.Image AddImage(this Cell cell, MemoryStream stream)
         {
@@ -28,7 +28,7 @@ namespace Forensic_Video_Report.PDFLib
                     ImageSource.ImageSourceImpl = new ImageSharpImageSource<Rgba32>();
             }
             byte[] picture = stream.ToArray();
-            return cell.AddImage(ImageSource.FromBinary(Guid.NewGuid().ToString(), () => picture, null));
+            return cell.AddImage(ImageSource.FromBinary(Guid.NewGuid().ToString(), () => picture, 100));
         }
     }
 }
