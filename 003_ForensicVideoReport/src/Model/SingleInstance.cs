@@ -39,14 +39,14 @@ namespace Forensic_Video_Report.Model
         public static bool Start()
         {
             bool onlyInstance;
-            mutex = new Mutex(true, MutexName, out onlyInstance);
+            Mutex hold = new Mutex(true, MutexName, out onlyInstance);
             if (!onlyInstance)
             {
-                mutex.Close();
-                mutex = null;
+                hold.Close();
                 return false;
             }
 
+            mutex = hold;
             host = new ServiceHost(typeof(EWFService));
             host.AddServiceEndpoint(typeof(IEWFService), new NetNamedPipeBinding(NetNamedPipeSecurityMode.None), ELVEMEXAddress);
             host.Open();
