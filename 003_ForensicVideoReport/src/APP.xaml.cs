@@ -53,6 +53,9 @@ namespace Forensic_Video_Report
                     var viewModel = new ViewModel.MainWindowViewModel(e.Args);
 
                     EventHandler handler = null;
+                    // Set once the close questions were answered through CloseCommand, so the
+                    // window's Closing does not ask them again.
+                    bool closeAnswered = false;
                     
                     // The handler detaches itself before closing so a repeated close request
                     // cannot close the window twice or stop the instance server again.
@@ -62,6 +65,7 @@ namespace Forensic_Video_Report
                         if (!viewModel.CloseHandlerHandeled)
                         {
                             viewModel.RequestClose -= handler;
+                            closeAnswered = true;
                             window.Close();
                             // Releases the single instance hold only when this copy took it at
                             // startup.
@@ -70,6 +74,35 @@ namespace Forensic_Video_Report
                         }
                     };
                     viewModel.RequestClose += handler;
+
+                    // The window's own events go to the view model. WindowLoaded shows the window in
+                    // the taskbar, hooks WndProc (WM_COPYDATA, WM_GETMINMAXINFO) and starts the work
+                    // given on the command line.
+                    window.Loaded += viewModel.WindowLoaded;
+                    // A close that does not come through CloseCommand (Alt+F4, taskbar, system
+                    // menu) asks the same questions through MainWindowClosing and stays open when
+                    // the user says so; every close then releases the pipe hosts, the player and the
+                    // case's temporary files.
+                    window.Closing += delegate (object s, System.ComponentModel.CancelEventArgs ce)
+                    {
+                        if (!closeAnswered)
+                        {
+                            viewModel.MainWindowClosing.Execute(null);
+                            if (viewModel.CloseHandlerHandeled)
+                            {
+                                ce.Cancel = true;
+                                return;
+                            }
+                            viewModel.RequestClose -= handler;
+                            if (SingleStarter)
+                                Forensic_Video_Report.Model.SingleInstance.Stop();
+                        }
+                        viewModel.WindowClosing(s, ce);
+                    };
+                    window.Drop += viewModel.DragFile;
+                    window.DragEnter += viewModel.DragEnter;
+                    window.VideoItemsListView.MouseDoubleClick += viewModel.ListVideoDoubleClick;
+                    window.ThumbDrag.MouseDoubleClick += viewModel.WindowMaximizeDoubleClick;
 
                     window.ShowInTaskbar = false;
                     window.DataContext = viewModel;

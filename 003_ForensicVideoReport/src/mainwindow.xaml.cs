@@ -5,11 +5,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Forensic_Video_Report.ViewModel;
-using System.Windows.Interactivity;
 using System.Windows.Media.Effects;
 using Forensic_Video_Report.Model;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using System.ServiceModel;
 
 namespace Forensic_Video_Report

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using AlphaChiTech.VirtualizingCollection;
+using Forensic_Video_Report.ViewModel;
 
 namespace Forensic_Video_Report.View
 {
@@ -202,6 +203,22 @@ namespace Forensic_Video_Report.View
             // The cast truncates, so 99.9 is shown as "99 %".
             int z = (int)per;      
             PercentButtons.Text = PercentThumb.Text = z.ToString() + " %";
+        }
+
+        // The window's loading and closing and the title bar's double click go to the view model.
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((BulkViewerWindowModel)DataContext).WindowLoaded(sender, e);
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            ((BulkViewerWindowModel)DataContext).WindowClosing(sender, e);
+        }
+
+        private void ThumbBig_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            ((BulkViewerWindowModel)DataContext).WindowMaximizeDoubleClick(sender, e);
         }
 
         private void btStart_Click(object sender, RoutedEventArgs e)

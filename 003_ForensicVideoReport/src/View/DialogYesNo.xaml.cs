@@ -1,7 +1,5 @@
 using AlphaChiTech.Virtualization;
-using EWF_Video_Report_11;
 using Forensic_Video_Report.Model;
-using Forensic_Video_Report.ViewModel.AdderViewModels;
 using System.Windows;
 
 

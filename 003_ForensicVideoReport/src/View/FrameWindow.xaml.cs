@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using Forensic_Video_Report.ViewModel;
 
 namespace Forensic_Video_Report.View
 {
@@ -66,6 +67,18 @@ namespace Forensic_Video_Report.View
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             this._AspectRatio = (float)this.Width / (float)this.Height;
+            ((FrameViewerViewModel)this.DataContext).WindowLoaded(sender, e);
+        }
+
+        // The window's closing and the title bar's double click go to the view model.
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            ((FrameViewerViewModel)this.DataContext).WindowClosing(sender, e);
+        }
+
+        private void ThumbDrag_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            ((FrameViewerViewModel)this.DataContext).WindowMaximizeDoubleClick(sender, e);
         }
     }
 }
