@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using Forensic_Video_Report.ViewModel;
 using Forensic_Video_Report.ViewModel.DesignTime;
 using Forensic_Video_Report.Model;
+using libavewfPlay;
 using System;
 using System.Collections.ObjectModel;
 using System.Reflection;

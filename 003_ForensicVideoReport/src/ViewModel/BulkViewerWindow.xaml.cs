@@ -1,11 +1,10 @@
 using AlphaChiTech.Virtualization;
-using EWF_Video_Report_11;
 using Forensic_Video_Report.DataAccess;
 using Forensic_Video_Report.Model;
 using Forensic_Video_Report.Properties;
-using Forensic_Video_Report.ViewModel.AdderViewModels;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
+using libavewfPlay;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
 using System.ComponentModel;
 using System.Drawing.Imaging;
 using System.Windows;

@@ -1,7 +1,7 @@
 using Forensic_Video_Report.Model;
 using Forensic_Video_Report.Properties;
 using Forensic_Video_Report.View;
-using FenreVik;
+using libavewfPlay;
 using libavewfsave;
 using Microsoft.Win32;
 using PluginDescriptionModule;
@@ -467,7 +467,9 @@ namespace Forensic_Video_Report.ViewModel
 
 		public void ExecuteFolderVideoAdder()
 		{
-			if (!ExecuteAddMoreVideoCommand()) WaitSpinerVisibility = true;
+			// The spinner stays on while the folder's videos are being added, and goes off when the
+			// folder dialog was cancelled.
+			if (!ExecuteAddMoreVideoCommand()) WaitSpinerVisibility = isAddMore;
 		}
 
 		public void ExecuteOpenCase()

@@ -14,6 +14,7 @@ using Forensic_Video_Report.Properties;
 using EWF.NetNamedPipeBinding;
 using Forensic_Video_Report.DataAccess;
 using Forensic_Video_Report.View;
+using libavewfPlay;
 using libavewf;
 using libavewfsave;
 

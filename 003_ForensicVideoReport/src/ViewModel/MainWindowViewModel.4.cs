@@ -2,6 +2,7 @@ using AlphaChiTech.Virtualization;
 using Forensic_Video_Report.DataAccess;
 using Forensic_Video_Report.Model;
 using Forensic_Video_Report.Properties;
+using libavewfPlay;
 using libavewfsave;
 using Microsoft.Win32;
 using System;

@@ -11,21 +11,19 @@ using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using Forensic_Video_Report.Model;
 using Forensic_Video_Report.View;
+using libavewfPlay;
 using Win32 = Microsoft.Win32;
-using Forensic_Video_Report_Networking_Interface;
 using System.Text;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Renderers;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using System.Windows.Media;
-using avewfnetwrapper;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
 
 using Size = System.Drawing.Size;
 using System.Windows.Threading;
-using PdfSharp.Pdf.Filters;
+using PdfSharpCore.Pdf.Filters;
 using PluginDescriptionModule;
 using Forensic_Video_Report.Properties;
 
