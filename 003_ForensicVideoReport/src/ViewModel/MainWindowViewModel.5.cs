@@ -300,6 +300,11 @@ namespace Forensic_Video_Report.ViewModel
             this.FrameInfoCommand = new RelayCommand(param => this.ExecuteFramePressed(param));
             this.BulkViewCommand = new RelayCommand(param => this.ExecuteBulkViewCommand());
 
+            // What the pipe services receive is handed on to the handlers below.
+            EWFNotify.Instance.MessageChanged += PipeMessageChanged;
+            EWFPlayNotify.Instance.ManualDataTableChanged += PlayerSnapshotsChanged;
+            EWFSegmentationNotify.Instance.LibavewfsaveDataChanged += SegmentationDataChanged;
+
             try
             {
                 ExecuteGeneralSettingRead();
@@ -313,9 +318,6 @@ namespace Forensic_Video_Report.ViewModel
 
                 serviceHost = OpenPipeHost(typeof(EWFSegmentationService), typeof(IEWFSegmentationService), "net.pipe://localhost/FVRSEGMENT", "NetNamedPipeBindingHostSegmenter");
                 serviceHostPlayer = OpenPipeHost(typeof(EWFPlayService), typeof(IEWFPlayService), "net.pipe://localhost/FVRPLAY", "NetNamedPipeBindingHostPlay");
-                EWFNotify.Instance.MessageChanged += PipeMessageChanged;
-                EWFPlayNotify.Instance.ManualDataTableChanged += PlayerSnapshotsChanged;
-                EWFSegmentationNotify.Instance.LibavewfsaveDataChanged += SegmentationDataChanged;
             }
             catch (Exception ex)
             {
