@@ -75,6 +75,25 @@ namespace AlphaChiTech.Virtualization.Pageing
         }
 
         /// <summary>
+        /// Holds an item the source has just taken at its end, so the list hands out this very
+        /// object at that place from now on; returns its index.
+        /// </summary>
+        public int OnAppend(T item)
+        {
+            lock (_syncRoot)
+            {
+                int index = Count - 1;
+                GetAt(index);
+                List<T> items = _pages[index / _pageSize];
+                int offset = index % _pageSize;
+                while (items.Count <= offset)
+                    items.Add(default(T));
+                items[offset] = item;
+                return index;
+            }
+        }
+
+        /// <summary>
         /// Drops every page, so the next reads come fresh from the source.
         /// </summary>
         public void Reset()

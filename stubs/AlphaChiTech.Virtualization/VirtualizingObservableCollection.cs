@@ -1,5 +1,5 @@
 // Stand-in for VirtualizingObservableCollection of the AlphaChiTech library (not served as a
-// package): a read-only list for WPF item controls whose items come page by page from a
+// package): a list for WPF item controls whose items come page by page from a
 // PaginationManager, so only the rows shown are read from the case file.
 using System;
 using System.Collections;
@@ -56,10 +56,25 @@ namespace AlphaChiTech.Virtualization
         public void Reset()
         {
             _provider.Reset();
+            Raise(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        /// <summary>
+        /// Adds an item the source already holds at its end (it counts it): the list hands out
+        /// this object at the last place and tells the bound controls.
+        /// </summary>
+        public void Add(T item)
+        {
+            int index = _provider.OnAppend(item);
+            Raise(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
+        }
+
+        private void Raise(NotifyCollectionChangedEventArgs change)
+        {
             Action raise = () =>
             {
                 if (CollectionChanged != null)
-                    CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                    CollectionChanged(this, change);
                 if (PropertyChanged != null)
                 {
                     PropertyChanged(this, new PropertyChangedEventArgs("Count"));
@@ -96,7 +111,7 @@ namespace AlphaChiTech.Virtualization
                 array.SetValue(item, index++);
         }
 
-        public bool IsReadOnly { get { return true; } }
+        public bool IsReadOnly { get { return false; } }
         bool IList.IsFixedSize { get { return false; } }
         bool ICollection.IsSynchronized { get { return false; } }
         object ICollection.SyncRoot { get { return this; } }
@@ -104,12 +119,11 @@ namespace AlphaChiTech.Virtualization
         bool IList.Contains(object value) { return value is T && Contains((T)value); }
         int IList.IndexOf(object value) { return value is T ? IndexOf((T)value) : -1; }
 
-        public void Add(T item) { throw new NotSupportedException(); }
         public void Insert(int index, T item) { throw new NotSupportedException(); }
         public bool Remove(T item) { throw new NotSupportedException(); }
         public void RemoveAt(int index) { throw new NotSupportedException(); }
         public void Clear() { throw new NotSupportedException(); }
-        int IList.Add(object value) { throw new NotSupportedException(); }
+        int IList.Add(object value) { Add((T)value); return Count - 1; }
         void IList.Insert(int index, object value) { throw new NotSupportedException(); }
         void IList.Remove(object value) { throw new NotSupportedException(); }
     }
