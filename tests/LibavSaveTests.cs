@@ -97,7 +97,7 @@ namespace ForensicVideoReport.Tests
             using (libavsave lib = Segmenter())
             fixed (int* p = percents)
                 lib.GetPercentSegmentFrames(_video.File, 7, 3, 4000, p, noSeek);
-            AssertFrames(new[] { 0.0, 1.0, 2.0, 3.0 }, new[] { 0, 1, 2, 3 }, new[] { 1, 2, 3, 4 });
+            AssertFrames(new[] { 0.0, 1.0, 2.0, 3.0 }, new[] { 0, 1, 2, 3 }, new[] { 0, 1, 2, 3 });
             Assert.Equal(new[] { 0, 25, 50, 75, 100 }, _progress);
         }
 
@@ -105,7 +105,7 @@ namespace ForensicVideoReport.Tests
         public void TimeModeGivesAFrameEveryInterval()
         {
             Segmenter().GetTimeSegmentFrames(_video.File, 7, 3, 4000, 2, 0, 0);
-            AssertFrames(new[] { 0.0, 2.0 }, new[] { 0, 2 }, new[] { 1, 2 });
+            AssertFrames(new[] { 0.0, 2.0 }, new[] { 0, 2 }, new[] { 0, 1 });
         }
 
         [Fact]
@@ -113,14 +113,14 @@ namespace ForensicVideoReport.Tests
         {
             cTVSParameter param = new cTVSParameter { detectScenes = true, sceneDetectionSensitivity = 70, tvsMode = 3 };
             Segmenter().GetContentSegmentFrames(_video.File, 7, 3, 4000, param, 0, 0);
-            AssertFrames(new[] { 0.0, 1.0, 2.0, 3.0 }, new[] { 0, 1, 2, 3 }, new[] { 1, 2, 3, 4 });
+            AssertFrames(new[] { 0.0, 1.0, 2.0, 3.0 }, new[] { 0, 1, 2, 3 }, new[] { 0, 1, 2, 3 });
         }
 
         [Fact]
         public void NabletModeDropsScenesShorterThanTheFrameLength()
         {
             Segmenter().GetContentNabletSegmentFrames(_video.File, _video.Dir, 7, 3, 4000, 15, 0, 70, 0, 0);
-            AssertFrames(new[] { 0.0, 2.0 }, new[] { 0, 2 }, new[] { 1, 2 });
+            AssertFrames(new[] { 0.0, 2.0 }, new[] { 0, 2 }, new[] { 0, 1 });
         }
 
         [Fact]

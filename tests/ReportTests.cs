@@ -2,10 +2,13 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Data;
 using System.Linq;
 using Forensic_Video_Report;
 using Forensic_Video_Report.DataAccess;
 using Forensic_Video_Report.Model;
+using EWF.NetNamedPipeBinding;
+using libavewfsave;
 using PluginDescriptionModule;
 using Xunit;
 
@@ -26,7 +29,7 @@ namespace ForensicVideoReport.Tests
             WpfOnMono.Install();
         }
 
-        private static string Run(string program, string arguments)
+        internal static string Run(string program, string arguments)
         {
             ProcessStartInfo psi = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
             using (Process p = Process.Start(psi))
@@ -40,7 +43,12 @@ namespace ForensicVideoReport.Tests
 
         private string MakeReport(clDatabase db, int videoId, bool reportShort, bool logInfo)
         {
-            string pdf = Path.Combine(_video.Dir, Guid.NewGuid().ToString("N") + ".pdf");
+            return MakeReport(db, videoId, reportShort, logInfo, _video.Dir);
+        }
+
+        internal static string MakeReport(clDatabase db, int videoId, bool reportShort, bool logInfo, string dir)
+        {
+            string pdf = Path.Combine(dir, Guid.NewGuid().ToString("N") + ".pdf");
             int progress = 0;
             ThreadWorkItemReport report = new ThreadWorkItemReport(videoId, pdf, !Reg.AlwaysRegistered(), logInfo, false, true, false, true,
                 true, "Standard", reportShort, 3, ref db, (s, e) => progress = ((ThreadWorkItemReport)s).ReportProgress);
@@ -49,7 +57,7 @@ namespace ForensicVideoReport.Tests
             return pdf;
         }
 
-        private static int Images(string pdf)
+        internal static int Images(string pdf)
         {
             // pdfimages -list: two header lines, then one line per picture.
             return Run("pdfimages", "-list \"" + pdf + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length - 2;
@@ -98,6 +106,79 @@ namespace ForensicVideoReport.Tests
             Assert.Contains("3 frames are written to the report", text);
             Assert.DoesNotContain("00:00:00.500", text);
             Assert.Equal(3, Images(pdf));
+        }
+    }
+
+    /// <summary>
+    /// The segmenter's path below the pipe: libavsave segments as libavewfSeg calls it (triple,
+    /// then percent), each frame goes to EWFSegmentationService as libavewfSeg sends it, and the
+    /// notify event's frame is stored as TripleNewBitmap and SegmentationNewBitmap store it. The
+    /// report then prints those frames.
+    /// </summary>
+    public class SegmentedReportTests : IClassFixture<LibavVideo>
+    {
+        private readonly LibavVideo _video;
+
+        public SegmentedReportTests(LibavVideo video)
+        {
+            _video = video;
+            WpfOnMono.Install();
+        }
+
+        private static unsafe void Segment(clDatabase db, VideoItem video, bool triple, int[] percents)
+        {
+            libavsave segmenter = new libavsave(true);
+            segmenter.NewVideoBitmap += (s, e) => new EWFSegmentationService().LibavewfsaveData(video.Id, video.Position, triple, false, (libaveventhandler)s, 0);
+            EventHandler store = (s, e) =>
+            {
+                EWFSegmentationNotify n = (EWFSegmentationNotify)s;
+                libaveventhandler f = n.libavewfsaveData;
+                if (n.T3P)
+                {
+                    VideoItem item = new VideoItem(f.FileID, 0, "...");
+                    if (f.frameno == 1) { item.bTripleThumb1 = f.Frame; item.longTripleDuration1 = f.position; }
+                    if (f.frameno == 2) { item.bTripleThumb2 = f.Frame; item.longTripleDuration2 = f.position; }
+                    if (f.frameno == 3) { item.bTripleThumb3 = f.Frame; item.longTripleDuration3 = f.position; }
+                    Assert.True(db.UpdateVideoDB_Thumbs(item, f.frameno));
+                }
+                else
+                    CaseBuilder.AddFrame(db, f.FileID, f.sceneno, f.position, (Bitmap)f.Frame);
+            };
+            EWFSegmentationNotify.Instance.LibavewfsaveDataChanged += store;
+            try
+            {
+                fixed (int* p = percents)
+                    segmenter.GetPercentSegmentFrames(video.FullName, video.Id, video.Position, 4000, p, 0);
+            }
+            finally
+            {
+                EWFSegmentationNotify.Instance.LibavewfsaveDataChanged -= store;
+            }
+        }
+
+        [Fact]
+        public void SegmentedVideo_TripleAndPercentFrames_ReachTheCaseFileAndTheReport()
+        {
+            clDatabase db = CaseBuilder.NewCase("CASE-2024");
+            VideoItem video = CaseBuilder.AddVideo(db, _video.File);
+            Segment(db, video, true, new[] { 10, 50, 90, -1 });
+            Segment(db, video, false, new[] { 0, 25, 50, 75, -1 });
+
+            DataTable videoTable = null;
+            Assert.True(db.ReadCurrentVideoDB(ref videoTable, video.Id));
+            Assert.Equal("00:00:00.400 00:00:02.000 00:00:03.600", string.Join(" ", videoTable.Rows[0]["TripleDuration1"], videoTable.Rows[0]["TripleDuration2"], videoTable.Rows[0]["TripleDuration3"]));
+            using (Image triple3 = Image.FromStream(new MemoryStream((byte[])videoTable.Rows[0]["Triple3"])))
+                Assert.Equal(3, LibavVideo.ColorIndex(triple3));
+
+            string pdf = ReportTests.MakeReport(db, video.Id, false, false, _video.Dir);
+            string text = ReportTests.Run("pdftotext", "\"" + pdf + "\" -");
+            Assert.Contains("CASE-2024", text);
+            Assert.Contains("colors.avi", text);
+            foreach (string scene in new[] { "Scene 1", "Scene 2", "Scene 3", "Scene 4" })
+                Assert.Contains(scene, text);
+            foreach (string time in new[] { "00:00:00.000", "00:00:01.000", "00:00:02.000", "00:00:03.000" })
+                Assert.Contains(time, text);
+            Assert.Equal(4, ReportTests.Images(pdf));
         }
     }
 }

@@ -122,7 +122,7 @@ namespace libavewfsave
             List<int> scenes = new List<int>();
             for (int i = 0; i < sceneStarts.Count; i++)
             {
-                scenes.Add(i + 1);
+                scenes.Add(i);
             }
             SegmentFrames(FileID, Position, sceneStarts, scenes);
         }
@@ -130,7 +130,8 @@ namespace libavewfsave
         /// <summary>
         /// Decodes a frame at each time and raises the events. Frames are numbered from 1 in the
         /// order of the times; a frame that cannot be decoded is left out, and the others keep
-        /// their numbers. Scenes are numbered as the frames unless given.
+        /// their numbers. Scenes are numbered from 0, as the case file stores them (its first scene is
+        /// scene 0), one a frame unless given.
         /// </summary>
         private unsafe void SegmentFrames(int FileID, int Position, List<double> times, List<int> scenes)
         {
@@ -151,7 +152,7 @@ namespace libavewfsave
                     if (Module1.DecodeFrame(pts, ev, times[i]) == 0)
                     {
                         ev->frameno = i + 1;
-                        ev->sceneno = scenes != null ? scenes[i] : i + 1;
+                        ev->sceneno = scenes != null ? scenes[i] : i;
                         InvokeNewBitmapEvent();
                         Module1.ReleaseFrame(ev);
                     }
