@@ -645,7 +645,7 @@ namespace Forensic_Video_Report.ViewModel
 
         /// <summary>
         /// The video shown in the overview: its record, media information, scenes and the first
-        /// page of frames of its first scene.
+        /// page of frames of its first scene. With none (the last video removed) they are emptied.
         /// </summary>
         public VideoItem SelectedVideoItem
         {
@@ -660,6 +660,11 @@ namespace Forensic_Video_Report.ViewModel
                     if (_SelectedVideoTable.Rows.Count > 0 && _SelectedVideoTable.Rows[0]["MediaInfoDataSet"] is byte[])
                         MDS.ReadXml(new MemoryStream((byte[])_SelectedVideoTable.Rows[0]["MediaInfoDataSet"]));
                     _DatabaseClass.ReadSceneDB(_SelectedVideoItem.Id, ref _SceneTable, ref _FrameTable);
+                }
+                else
+                {
+                    _SelectedVideoTable = new DataTable();
+                    _SceneTable = new DataTable();
                 }
                 DVG = new DataView(MDS.GeneralMediaInfoDataTable) { RowFilter = "Set = 1" };
                 DVV = new DataView(MDS.VideoMediaInfoDataTable) { RowFilter = "Set = 1" };
