@@ -1,6 +1,7 @@
 // Stand-in for the FFmpeg libraries (libavformat/libavcodec/libswscale) linked into libavewf's
 // native half: hands on to Debian's ffprobe and ffmpeg programs, so durations, metadata, frames
-// and scene cuts come from the real input file.
+// and scene cuts come from the real input file. Also compiled into opencvewf.dll, whose native
+// half (OpenCV's VideoCapture) decoded through FFmpeg too.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
