@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -28,8 +27,8 @@ namespace ForensicVideoReport.Tests
             Directory.CreateDirectory(Dir);
             File = Path.Combine(Dir, "pattern.avi");
             string raw = Path.Combine(Dir, "pattern.bgr");
-            FFmpeg("-f lavfi -i testsrc=duration=4:size=160x120:rate=10 -c:v mpeg4 -q:v 2 \"" + File + "\"");
-            FFmpeg("-i \"" + File + "\" -f rawvideo -pix_fmt bgr24 \"" + raw + "\"");
+            LibavVideo.FFmpeg("-v error -f lavfi -i testsrc=duration=4:size=160x120:rate=10 -c:v mpeg4 -q:v 2 \"" + File + "\"");
+            LibavVideo.FFmpeg("-v error -i \"" + File + "\" -f rawvideo -pix_fmt bgr24 \"" + raw + "\"");
             byte[] all = System.IO.File.ReadAllBytes(raw);
             for (int i = 0; i < all.Length / (W * H * 3); i++)
             {
@@ -39,15 +38,6 @@ namespace ForensicVideoReport.Tests
             }
             BadFile = Path.Combine(Dir, "broken.avi");
             System.IO.File.WriteAllText(BadFile, "this is not a video");
-        }
-
-        private static void FFmpeg(string args)
-        {
-            using (Process p = Process.Start(new ProcessStartInfo("ffmpeg", "-y -v error " + args) { UseShellExecute = false }))
-            {
-                p.WaitForExit();
-                Assert.Equal(0, p.ExitCode);
-            }
         }
 
         /// <summary>A bitmap's pixels as B, G, R bytes, row after row.</summary>
