@@ -23,7 +23,7 @@ namespace libavewfsave
             {
                 times.Add(pts->duration * percents[i] / 100.0);
             }
-            SegmentFrames(FileID, Position, times, null);
+            SegmentFrames(FileID, Position, times);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace libavewfsave
             {
                 times.Add(i * (double)interval);
             }
-            SegmentFrames(FileID, Position, times, null);
+            SegmentFrames(FileID, Position, times);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace libavewfsave
             {
                 TVSData.SceneStarts.AddRange(Module1.DetectScenes(pts, SensitivityThreshold(param.sceneDetectionSensitivity)));
             }
-            SegmentScenes(FileID, Position, TVSData.SceneStarts);
+            SegmentFrames(FileID, Position, TVSData.SceneStarts);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace libavewfsave
                 if (cut - TVSData.SceneStarts[TVSData.SceneStarts.Count - 1] >= minLength)
                     TVSData.SceneStarts.Add(cut);
             }
-            SegmentScenes(FileID, Position, TVSData.SceneStarts);
+            SegmentFrames(FileID, Position, TVSData.SceneStarts);
         }
 
         /// <summary>
@@ -117,23 +117,13 @@ namespace libavewfsave
             return Math.Min(0.99, Math.Max(0.01, (100 - sensitivity) / 100.0));
         }
 
-        private void SegmentScenes(int FileID, int Position, List<double> sceneStarts)
-        {
-            List<int> scenes = new List<int>();
-            for (int i = 0; i < sceneStarts.Count; i++)
-            {
-                scenes.Add(i);
-            }
-            SegmentFrames(FileID, Position, sceneStarts, scenes);
-        }
-
         /// <summary>
         /// Decodes a frame at each time and raises the events. Frames are numbered from 1 in the
         /// order of the times; a frame that cannot be decoded is left out, and the others keep
-        /// their numbers. Scenes are numbered from 0, as the case file stores them (its first scene is
-        /// scene 0), one a frame unless given.
+        /// their numbers. Each frame starts its own scene; scenes are numbered from 0, as the case
+        /// file stores them (its first scene is scene 0).
         /// </summary>
-        private unsafe void SegmentFrames(int FileID, int Position, List<double> times, List<int> scenes)
+        private unsafe void SegmentFrames(int FileID, int Position, List<double> times)
         {
             try
             {
@@ -152,7 +142,7 @@ namespace libavewfsave
                     if (Module1.DecodeFrame(pts, ev, times[i]) == 0)
                     {
                         ev->frameno = i + 1;
-                        ev->sceneno = scenes != null ? scenes[i] : i;
+                        ev->sceneno = i;
                         InvokeNewBitmapEvent();
                         Module1.ReleaseFrame(ev);
                     }
