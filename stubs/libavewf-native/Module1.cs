@@ -1,8 +1,9 @@
 // Stand-in for Module1, the native half of libavewf (in the original a C++ FFmpeg + SDL +
 // Direct3D 9 player and decoder with two outside scene-detection libraries). Memory, handles and
 // the conversions of native data into managed objects. The managed code keeps addresses in 32-bit
-// ints (it was built for x86), so every block handed out is kept in a table keyed by its low 32
-// bits, which lets those ints be turned back into full addresses under 64-bit Mono.
+// ints (it was built for x86), so every block is handed out by NativeHeap (from
+// stubs/opencvewf-native, compiled in here too), which keys it by its low 32 bits and so lets those
+// ints be turned back into full addresses under 64-bit Mono.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -17,87 +18,33 @@ internal static unsafe partial class Module1
 	public static int ew;
 
 	private static readonly object _tableLock = new object();
-	private static readonly Dictionary<int, IntPtr> _blocks = new Dictionary<int, IntPtr>();
 	private static readonly Dictionary<int, object> _handles = new Dictionary<int, object>();
 	private static int _nextHandle = 0x100;
 
 	public static void* av_mallocz(int size)
 	{
-		return Alloc(size);
+		return NativeHeap.Alloc((uint)size);
 	}
 
 	public static void av_free(void* ptr)
 	{
-		Free(ptr);
+		NativeHeap.Free(ptr);
 	}
 
 	public static void* @new(int size)
 	{
-		return Alloc(size);
+		return NativeHeap.Alloc((uint)size);
 	}
 
 	public static void delete(void* ptr)
 	{
-		Free(ptr);
-	}
-
-	/// <summary>
-	/// A zeroed block whose low 32 bits are not already in use, so they name it alone.
-	/// </summary>
-	private static void* Alloc(int size)
-	{
-		lock (_tableLock)
-		{
-			List<IntPtr> taken = new List<IntPtr>();
-			try
-			{
-				while (true)
-				{
-					IntPtr p = Marshal.AllocHGlobal(size);
-					int key = (int)(long)p;
-					if (key != 0 && !_blocks.ContainsKey(key))
-					{
-						byte* b = (byte*)p;
-						for (int i = 0; i < size; i++)
-							b[i] = 0;
-						_blocks[key] = p;
-						return (void*)p;
-					}
-					taken.Add(p);
-				}
-			}
-			finally
-			{
-				foreach (IntPtr p in taken)
-					Marshal.FreeHGlobal(p);
-			}
-		}
-	}
-
-	private static void Free(void* ptr)
-	{
-		int key = (int)(long)ptr;
-		lock (_tableLock)
-		{
-			IntPtr full;
-			if (key != 0 && _blocks.TryGetValue(key, out full))
-			{
-				_blocks.Remove(key);
-				Marshal.FreeHGlobal(full);
-			}
-		}
+		NativeHeap.Free(ptr);
 	}
 
 	/// <summary>The full address of a block from the 32-bit int the managed code kept.</summary>
 	public static void* Ptr(int key)
 	{
-		lock (_tableLock)
-		{
-			IntPtr full;
-			if (key != 0 && _blocks.TryGetValue(key, out full))
-				return (void*)full;
-			return null;
-		}
+		return NativeHeap.Resolve((void*)key);
 	}
 
 	/// <summary>The 32-bit int the managed code keeps for a block.</summary>
@@ -222,7 +169,7 @@ internal static unsafe partial class Module1
 	/// <summary>Copies managed bytes into a new native block and returns its 32-bit key.</summary>
 	public static int NativeCopy(byte[] bytes)
 	{
-		byte* block = (byte*)Alloc(bytes.Length + 1);
+		byte* block = (byte*)NativeHeap.Alloc((uint)bytes.Length + 1);
 		Marshal.Copy(bytes, 0, (IntPtr)block, bytes.Length);
 		return Key(block);
 	}

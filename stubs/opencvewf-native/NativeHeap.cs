@@ -1,4 +1,5 @@
-// Stand-in for the C runtime heap of opencvewf's native half (malloc, operator new and delete).
+// Stand-in for the C runtime heap of opencvewf's native half (malloc, operator new and delete),
+// also compiled into libavewf.dll for its native half's av_mallocz, new and delete.
 // The managed half was built for 32-bit pointers: it keeps the blocks it gets in int-sized
 // slots and hands them back as 32-bit values. Under a 64-bit runtime this heap remembers every
 // block it hands out, keyed by the low 32 bits of its address, so such a value still finds its
@@ -20,12 +21,13 @@ internal static unsafe class NativeHeap
         IntPtr block;
         lock (blocks)
         {
-            // Two live blocks may not share their low 32 bits: a clashing block is held back
-            // until a free key is found, then released.
+            // Two live blocks may not share their low 32 bits, and none may have them all zero
+            // (it would read as null): such a block is held back until a free key is found, then
+            // released.
             while (true)
             {
                 block = Marshal.AllocHGlobal(bytes);
-                if (!blocks.ContainsKey(Key(block.ToPointer())))
+                if (Key(block.ToPointer()) != 0 && !blocks.ContainsKey(Key(block.ToPointer())))
                     break;
                 clashing.Add(block);
             }
