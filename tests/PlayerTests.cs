@@ -178,4 +178,43 @@ namespace ForensicVideoReport.Tests
             Assert.Equal(1, asked);
         }
     }
+
+    /// <summary>
+    /// The main program starts the player through its plug-in entry, PluginlibavPlay, with the
+    /// positional arguments the player reads with Convert.ToInt32/ToInt64.
+    /// </summary>
+    public class PlayerStartTests : IClassFixture<CaseVideo>
+    {
+        private readonly CaseVideo _video;
+
+        public PlayerStartTests(CaseVideo video)
+        {
+            _video = video;
+            WpfOnMono.Install();
+        }
+
+        [Fact]
+        public void PlayerIsStartedWithTheDurationInWholeMilliseconds()
+        {
+            // At 29.97 fps MediaInfo gives this MPEG-TS file a fractional duration (1134.466667).
+            string ts = Path.Combine(_video.Dir, "clip.ts");
+            LibavVideo.FFmpeg("-v error -f lavfi -i testsrc=duration=1.2:size=160x120:rate=30000/1001 -c:v mpeg2video \"" + ts + "\"");
+            Forensic_Video_Report.VideoItem video = new Forensic_Video_Report.VideoItem(ts, 3, 7, false);
+            Assert.NotEqual(Math.Floor(video.DurationLong), video.DurationLong);
+
+            // The player's place is taken by a script that writes down its arguments.
+            string args = Path.Combine(_video.Dir, "args.txt");
+            string player = Path.Combine(_video.Dir, "player.sh");
+            System.IO.File.WriteAllText(player, "#!/bin/sh\necho \"$@\" > \"" + args + ".part\"; mv \"" + args + ".part\" \"" + args + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + player + "\"").WaitForExit();
+            Type plugin = typeof(Forensic_Video_Report.VideoItem).Assembly.GetType("Forensic_Video_Report.Model.PluginlibavPlay");
+            object start = Activator.CreateInstance(plugin);
+            plugin.GetProperty("Excuter").SetValue(start, player);
+            plugin.GetMethod("ExecuteExecuteCommand").Invoke(start, new object[] { video });
+
+            for (int i = 0; i < 100 && !System.IO.File.Exists(args); i++)
+                Thread.Sleep(100);
+            Assert.Equal("EN 7 160 120 " + ts + " " + (long)video.DurationLong + " 3\n", System.IO.File.ReadAllText(args));
+        }
+    }
 }

@@ -5,7 +5,7 @@ namespace AlphaChiTech.VirtualizingCollection.Interfaces
     using AlphaChiTech.Virtualization.Pageing;
 
     /// <summary>
-    /// A source the collection asks for its size and for the place of an item.
+    /// A source the collection asks for its size (the place of an item it finds in the pages it holds).
     /// </summary>
     public interface IBaseSourceProvider<T>
     {

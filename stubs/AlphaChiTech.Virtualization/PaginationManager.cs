@@ -64,14 +64,27 @@ namespace AlphaChiTech.Virtualization.Pageing
             return offset < items.Count ? items[offset] : default(T);
         }
 
+        /// <summary>
+        /// The 0-based place of an item the list handed out, from the pages it holds; -1 when
+        /// none of them holds it (bound controls look up the items they were given).
+        /// </summary>
         public int IndexOf(T item)
         {
-            return _provider.IndexOf(item);
+            lock (_syncRoot)
+            {
+                foreach (KeyValuePair<int, List<T>> page in _pages)
+                {
+                    int offset = page.Value.IndexOf(item);
+                    if (offset >= 0)
+                        return page.Key * _pageSize + offset;
+                }
+            }
+            return -1;
         }
 
         public bool Contains(T item)
         {
-            return _provider.Contains(item);
+            return IndexOf(item) >= 0;
         }
 
         /// <summary>

@@ -48,6 +48,7 @@ namespace Forensic_Video_Report.DataAccess
                 vi.IsExisting = System.IO.File.Exists((string)dr["FullName"]) ? true : false;
                 // A null or empty TrueAntiStegano value means false; any other text means true.
                 vi.isTrueAntiStegano = string.IsNullOrEmpty((string)dr["TrueAntiStegano"])? false:true;
+                vi.TrueAntiStegano = (string)dr["TrueAntiStegano"];
                 vi.IsHasReport = (int)(long)dr["HASREPORT"] > 0 ? true : false;
                 vi.IsHasFrames = (int)(long)dr["HASFRAMES"] > 0 ? true : false;
                 vi.FrameProgressValue = (int)(long)dr["FRAMESPROGRESS"];

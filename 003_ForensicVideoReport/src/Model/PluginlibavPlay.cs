@@ -39,7 +39,7 @@ namespace Forensic_Video_Report.Model
                 {
                     string[] inpt = new string[] {  videoItem.Id.ToString(),
                                 videoItem.WidthInt.ToString(),videoItem.HeightInt.ToString(),
-                                videoItem.FullName, videoItem.DurationLong.ToString(), videoItem.Position.ToString()};
+                                videoItem.FullName, ((long)videoItem.DurationLong).ToString(), videoItem.Position.ToString()};
 
                     Process p1 = new Process();
                     p1.StartInfo.FileName = Excuter;

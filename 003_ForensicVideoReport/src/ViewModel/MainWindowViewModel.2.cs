@@ -502,6 +502,9 @@ namespace Forensic_Video_Report.ViewModel
 				// The case file is copied over the temp database and all work happens on that
 				// copy. Saving copies the temp file back.
 				File.Copy(CaseFile, _DatabaseClass.GetNewTempFile, true);
+				// OpenFileDB appends to the tables, so each opened case starts with empty ones.
+				_VideoTable = new DataTable();
+				_CaseTable = new DataTable();
 				// Files in the older format get the video cache table added before they are
 				// opened.
 				if (_DatabaseClass.CeckForNewDBFormat())

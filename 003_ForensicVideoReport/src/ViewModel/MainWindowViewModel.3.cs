@@ -313,6 +313,7 @@ namespace Forensic_Video_Report.ViewModel
                                     _SelectedVideoItem.IsHasFrames = true;
                                     OnPropertyChanged("FramesTabVisibility");
                                     _SelectedVideoItem.UpdateFrameFinished();
+                                    SelectedSceneIndex = 0;
                                 }
                             }
                                 #endregion
@@ -577,7 +578,7 @@ namespace Forensic_Video_Report.ViewModel
                             OnPropertyChanged("FramesTabVisibility");
                             _SelectedVideoItem.UpdateFrameFinished();
                             // The scene selection goes back to the first scene after a reload.
-                            _SelectedSceneIndex = 0;
+                            SelectedSceneIndex = 0;
                             OnPropertyChanged("SelectedSceneIndex");
                         }
                         else {
@@ -696,7 +697,7 @@ namespace Forensic_Video_Report.ViewModel
                             _SelectedVideoItem.IsHasFrames = true;
                             OnPropertyChanged("FramesTabVisibility");
                             _SelectedVideoItem.UpdateFrameFinished();
-                            _SelectedSceneIndex = 0;
+                            SelectedSceneIndex = 0;
                             OnPropertyChanged("SelectedSceneIndex");
                         }
                         else {

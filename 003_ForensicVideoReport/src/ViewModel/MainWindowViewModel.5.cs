@@ -269,7 +269,6 @@ namespace Forensic_Video_Report.ViewModel
             this.PlayItemCommand = new RelayCommand(param => this.ExecutePlayItem(param));
             this.FramePressedCommand = new RelayCommand(param => this.ExecuteFramePressed(param));
 
-            this.CloseVideoItemCommand = new RelayCommand(param => this.ExecuteCloseVideoItem());
             this.SplitFrame = new RelayCommand(param => this.ExecuteSplitFrame(param));
             this.MergeSceneLeft = new RelayCommand(param => this.ExecuteMergeScene(-1));
             this.MergeSceneRight = new RelayCommand(param => this.ExecuteMergeScene(1));
@@ -307,9 +306,10 @@ namespace Forensic_Video_Report.ViewModel
 
             try
             {
-                ExecuteGeneralSettingRead();
-                // Content segmentation is offered only where the scene detection starts up.
+                // Content segmentation is offered only where the scene detection starts up; the
+                // settings read needs to know.
                 _TVSisTrue = new libavsave(true).GetFraunhoferInit() == 0;
+                ExecuteGeneralSettingRead();
                 ReadRecentFiles();
                 if (Directory.Exists(PluginXMLDIR))
                 {
@@ -499,11 +499,6 @@ namespace Forensic_Video_Report.ViewModel
         public AsyncObservableCollection<Plugin> PluginItems
         {
             get { return _PluginItems; }
-        }
-
-        private void ExecuteCloseVideoItem()
-        {
-            MainTabSelectedIndex = (int)MainTabItems.VideoListView;
         }
 
         #endregion
@@ -902,7 +897,7 @@ namespace Forensic_Video_Report.ViewModel
                     VideoPlayerProcess.Kill();
                 VideoPlayerProcess = new Process();
                 VideoPlayerProcess.StartInfo.FileName = Path.Combine(StartupDir, "libavewfPlay.exe");
-                VideoPlayerProcess.StartInfo.Arguments = videoItem.Id + " " + videoItem.WidthInt + " " + videoItem.HeightInt + " \"" + videoItem.FullName + "\" " + videoItem.DurationLong + " " + videoItem.Position;
+                VideoPlayerProcess.StartInfo.Arguments = videoItem.Id + " " + videoItem.WidthInt + " " + videoItem.HeightInt + " \"" + videoItem.FullName + "\" " + (long)videoItem.DurationLong + " " + videoItem.Position;
                 // The player speaks English unless the program runs in German, as the plug-ins do.
                 if (Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName != "de")
                     VideoPlayerProcess.StartInfo.Arguments = "EN " + VideoPlayerProcess.StartInfo.Arguments;
