@@ -48,6 +48,7 @@ namespace Forensic_Video_Report.ViewModel
 				}
 			}
 			OnPropertyChanged("NabletVisibility");
+			HHIActivatedCheckedVisibility = _HHIActivatedChecked ? Visibility.Visible : Visibility.Collapsed;
 			if (_IntelActivatedChecked)
 			{
 				libavsave lib = new libavsave(true);
