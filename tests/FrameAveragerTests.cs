@@ -134,6 +134,24 @@ namespace ForensicVideoReport.Tests
         }
 
         [Fact]
+        public void AtTheEndNextThumbGivesTheLastFrameAgain()
+        {
+            using (FrameAverager fa = Open())
+            {
+                // Played to the end and on, as the view model's timer asks: 39 steps reach the
+                // last frame, and each step after it gives that frame again, raw and filtered.
+                for (int i = 0; i < 42; i++)
+                    fa.NextThumb();
+                Assert.Equal(43, _raw.Count);
+                Assert.Equal(43, _filtered.Count);
+                Assert.Equal(_video.Frames[39], _raw[39]);
+                Assert.Equal(_video.Frames[39], _raw[42]);
+                Assert.Equal(new[] { 39, 40, 4000, 3900 }, _events[_events.Count - 1]);
+                fa.Release();
+            }
+        }
+
+        [Fact]
         public void FiltersChangeThePixels()
         {
             using (FrameAverager fa = Open())
