@@ -1264,6 +1264,11 @@ namespace FenreVik.ViewModel
         private void ExecuteResetCommand()
         {
             if (_ShowScanMotion) return;
+            _IsFAThumb = false;
+            AveragedFrames = 0;
+            log_IsCrop = false;
+            if (Thumb != null)
+                FrameAveragerClass.FilterThumb();
         }
 
 
