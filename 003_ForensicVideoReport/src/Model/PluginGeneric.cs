@@ -58,14 +58,7 @@ namespace Forensic_Video_Report.Model
                 else
                 {
                     // Outside single mode no item is needed and no file is passed.
-                    Process p1 = new Process();
-                    p1.StartInfo.FileName = Excuter;                        
-                    if (ENCulture)
-                        p1.StartInfo.Arguments = "EN";
-                        p1.Start();
-
-                    if (BeginExecution != null)
-                        BeginExecution(this, new EventArgs());
+                    StartExcuter();
                 }
             }
             catch (Exception ex)
