@@ -49,13 +49,12 @@ namespace FenreVik
         }
         #region move ergonomics
         /// <summary>
-        /// The drag offsets are added to the Canvas.Left and Canvas.Top attached values set on the
-        /// window.
+        /// The drag offsets are added to the window's Left and Top.
         /// </summary>
         void onDragDelta(object sender, DragDeltaEventArgs e)
         {
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            this.Left += e.HorizontalChange;
+            this.Top += e.VerticalChange;
         }
         #endregion
 
@@ -631,10 +630,9 @@ namespace FenreVik
                         }
                         else
                         {
-                            // A first point is placed only while marker 1 is Collapsed, its state
-                            // at load. Hidden does not qualify, so after any reset the Ctrl-click
-                            // falls through to the end of the method without placing a point.
-                            if (Rectanglex1.Visibility == Visibility.Collapsed)
+                            // A first point is placed while marker 1 is not visible, whether it
+                            // is Collapsed as at load or Hidden after a reset.
+                            if (Rectanglex1.Visibility != Visibility.Visible)
                             {
                                 this.px1 = x;
                                 this.py1 = y;
@@ -681,7 +679,7 @@ namespace FenreVik
                     Rectangle.Width = Math.Abs(x - this.AnchorPoint.X);
                     Rectangle.Height = Math.Abs(y - this.AnchorPoint.Y);
 
-                    if (Rectangle.Visibility == Visibility.Collapsed)
+                    if (Rectangle.Visibility != Visibility.Visible)
                     {
                         Rectangle.Visibility = Visibility.Visible;
                     }
