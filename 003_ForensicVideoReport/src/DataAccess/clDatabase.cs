@@ -220,7 +220,7 @@ namespace Forensic_Video_Report.DataAccess
                             _sqlite_cmd.Parameters.AddWithValue("@REPORTPROGRESS", 0);
                             // The flag is derived from whether the stored TrueAntiStegano text is
                             // non-empty.
-                            _sqlite_cmd.Parameters.AddWithValue("@isTrueAntiStegano", Convert.ToInt32(!string.IsNullOrEmpty((string)_tablerow["TrueAntiStegano"])));
+                            _sqlite_cmd.Parameters.AddWithValue("@isTrueAntiStegano", Convert.ToInt32(!string.IsNullOrEmpty(_tablerow["TrueAntiStegano"] as string)));
                             // IsExisting reflects whether the video file exists on disk at the
                             // moment of this conversion, not when the video was added.
                             _sqlite_cmd.Parameters.AddWithValue("@IsExisting", Convert.ToInt32(File.Exists((string)_tablerow["FullName"])));
@@ -431,7 +431,7 @@ namespace Forensic_Video_Report.DataAccess
                     Forensic_Video_Report.MediaInfoLib.MediaInfoDataSet mediainfo = VideoFile.GetMediaInfo;
                     // The MediaInfo dataset is stored as its XML form in a BLOB.
                     mediainfo.WriteXml(mstream);
-                    _sqlite_cmd.Parameters.AddWithValue("@MediaInfoDataSet", mstream.GetBuffer());
+                    _sqlite_cmd.Parameters.AddWithValue("@MediaInfoDataSet", mstream.ToArray());
                     _sqlite_cmd.Parameters.AddWithValue("@FileSize", VideoFile.FileSize);
                     _sqlite_cmd.Parameters.AddWithValue("@Width", VideoFile.Width);
                     _sqlite_cmd.Parameters.AddWithValue("@Height", VideoFile.Height);
