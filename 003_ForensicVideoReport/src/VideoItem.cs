@@ -1100,14 +1100,14 @@ namespace Forensic_Video_Report
                             String sD = c.Value;
                             // MediaInfo reports durations with a dot, so under German culture the
                             // dot is swapped for a comma before parsing. Other cultures parse
-                            // as-is.
+                            // it with the invariant culture.
                             if (ci.IetfLanguageTag.Substring(0, 2) == "de")
                             {
                                 lDuration = double.Parse(sD.Replace(".", ","));
                             }
                             else
                             {
-                                lDuration = double.Parse(sD);
+                                lDuration = double.Parse(sD, CultureInfo.InvariantCulture);
                             }
                         }
                     }
