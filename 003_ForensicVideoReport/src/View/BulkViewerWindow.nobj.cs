@@ -56,9 +56,9 @@ namespace Forensic_Video_Report.View
         void onDragDelta(object sender, DragDeltaEventArgs e)
         {
             //Drag en X
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
+            this.Left += e.HorizontalChange;
             //Drag en Y
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            this.Top += e.VerticalChange;
         }
 
         //Key Down
