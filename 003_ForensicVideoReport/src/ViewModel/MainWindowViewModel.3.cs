@@ -484,9 +484,9 @@ namespace Forensic_Video_Report.ViewModel
                         }
                         if (VideoItem != null) {
                             VideoItem.FrameProgressVisibility = Visibility.Visible;
-                            _videoitems.ElementAt(TSItem.POSITION - 1).IsSegmentationPending = true;
-                            _videoitems.ElementAt(TSItem.POSITION - 1).UpdatePending();
-                            _videoitems.ElementAt(TSItem.POSITION - 1).UpdateFrameProgress();
+                            VideoItem.IsSegmentationPending = true;
+                            VideoItem.UpdatePending();
+                            VideoItem.UpdateFrameProgress();
 
                         }
                     }
