@@ -157,7 +157,7 @@ namespace Forensic_Video_Report.ViewModel
         public void ExecuteSaveFrame()
         {
 
-            Bitmap _SaveImage = new Bitmap(this._Bitmap);
+            Bitmap _SaveImage = new Bitmap(this._Bitmap ?? Forensic_Video_Report.Properties.Resources.askmark);
             System.Windows.Forms.SaveFileDialog _SaveFileDialog = new System.Windows.Forms.SaveFileDialog()
             {
                 Filter = Forensic_Video_Report.Properties.Resources.JPEGFilesJpgJpgAllFiles,
