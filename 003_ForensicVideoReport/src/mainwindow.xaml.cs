@@ -42,8 +42,8 @@ namespace Forensic_Video_Report
 
         private void onDragDelta(object sender, DragDeltaEventArgs e)
         {
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            this.Left += e.HorizontalChange;
+            this.Top += e.VerticalChange;
         }
 
         private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
