@@ -36,13 +36,12 @@ namespace FenreVik
         }
 
         /// <summary>
-        /// Canvas.Left/Top have no effect on a top-level Window; this only changes the attached
-        /// values.
+        /// Moves the top-level Window by the thumb's drag delta.
         /// </summary>
         private void onDragDelta(object sender, DragDeltaEventArgs e)
         {
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            this.Left = this.Left + e.HorizontalChange;
+            this.Top = this.Top + e.VerticalChange;
         }
 
         private void Window_StateChanged_1(object sender, EventArgs e)
@@ -188,8 +187,8 @@ namespace FenreVik
             double scale = 0;
             // Only the width ratio is used, because Stretch=Uniform keeps the aspect ratio.
             // Example: 800 to 1200 gives 1.5. The first resize has a previous width of 0, so the
-            // scale becomes infinity.
-            scale = newSize.Width / previousSize.Width; // Масштаб
+            // scale is kept at 1.
+            scale = previousSize.Width > 0 ? newSize.Width / previousSize.Width : 1; // Масштаб
             this.rc = new Rect(this.rc.X * scale, this.rc.Y * scale, this.rc.Width * scale, this.rc.Height * scale);
             ((MainWindowViewModel)Application.Current.MainWindow.DataContext).FullSizeRectangle = new Rect(0, 0, VideoImage.ActualWidth, VideoImage.ActualHeight);
             ((MainWindowViewModel)Application.Current.MainWindow.DataContext).CropRectangle = rc;
