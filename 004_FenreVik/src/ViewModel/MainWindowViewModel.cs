@@ -1151,6 +1151,8 @@ namespace FenreVik.ViewModel
                 string _PluginDescription = PluginDetails.Serialize(_PluginDetails);
 
                 
+                lock (_FrameTableShort)
+                {
                 DataRow frameRow = _FrameTableShort.NewRow();
      
                 frameRow["timestamp"] = TimeStamp;
@@ -1177,6 +1179,7 @@ namespace FenreVik.ViewModel
                 frameRow["frame"] = ms.GetBuffer();
 
                 _FrameTableShort.Rows.Add(frameRow);
+                }
 
                 SnapReturnThread = new Thread(() => this.SnapReturnThreadFunction(_FrameTableShort));
                 SnapReturnThread.Name = "SnapReturnThread";
@@ -1217,16 +1220,15 @@ namespace FenreVik.ViewModel
                         {
                             try
                             {
-                                simpleService.ManualDataTable(_VideoItemID, _PositionID, _FrameTableReturn);
-
-                                // The table is cleared on the UI thread, and only after the host
-                                // accepted it, so rows from a failed send are sent again with the
-                                // next snapshot.
-                                _dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                                lock (_FrameTableReturn)
                                 {
-                                    _FrameTableShort.Clear();
+                                    simpleService.ManualDataTable(_VideoItemID, _PositionID, _FrameTableReturn);
 
-                                }));
+                                    // The table is cleared under the same lock that guards adding
+                                    // rows, and only after the host accepted it, so rows from a
+                                    // failed send are sent again with the next snapshot.
+                                    _FrameTableShort.Clear();
+                                }
                             }
                             catch
                             {
@@ -1313,6 +1315,9 @@ namespace FenreVik.ViewModel
                 // afterwards, so later frames from the averager do not update the scan display.
                 FrameAveragerClass.AverageFrameUpdated += this.AverageFrameUpdated;
 
+                try
+                {
+
                 if (_IsCrop)
                 {
                     FrameAveragerClass.AverageThumb(Frames, this._RangeBeginPosition, this._RangeEndPosition, (int)_CropRectangle.X, (int)_CropRectangle.Y, (int)_CropRectangle.Width, (int)_CropRectangle.Height);
@@ -1323,6 +1328,9 @@ namespace FenreVik.ViewModel
                     FrameAveragerClass.AverageThumb(Frames, this._RangeBeginPosition, this._RangeEndPosition,  0, 0, 0, 0);
                 };
 
+                }
+                finally
+                {
                 FrameAveragerClass.AverageFrameUpdated -= this.AverageFrameUpdated;
 
                 _dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
@@ -1334,6 +1342,7 @@ namespace FenreVik.ViewModel
                    this.OnPropertyChanged("ShowScanMotion");
 
                }));
+                }
             }
             catch (Exception e)
             {
