@@ -95,6 +95,7 @@ namespace libavewfsave
                 }
             }
             Module1.av_free((void*)this.pts);
+            this.pts = null;
         }
         
         /// <summary>
