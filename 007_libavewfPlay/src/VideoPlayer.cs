@@ -254,11 +254,12 @@ namespace libavewfPlay
         }
 
         /// <summary>
-        /// Blocks the calling thread until the decoder reports SDL_EVENT_HELPPAGELOADED; if that
-        /// state never arrives this never returns.
+        /// Blocks the calling thread until the decoder reports SDL_EVENT_HELPPAGELOADED; if the
+        /// decoder quits or its thread ends first, it returns without rendering.
         /// </summary>
         void Load_n_Play()
         {
+            _VideoState = libavewf.VideoStatus.NONE;
             _libav = new libavewf.libav();
 
             _libav_thread = new Thread(new ThreadStart(delegate
@@ -296,6 +297,8 @@ namespace libavewfPlay
 
                 while (_VideoState != libavewf.VideoStatus.SDL_EVENT_HELPPAGELOADED)
                 {
+                    if (_VideoState == libavewf.VideoStatus.SDL_EVENT_QUIT || !_libav_thread.IsAlive)
+                        return;
                     // Pumping messages while waiting keeps the UI responsive and lets state
                     // callbacks run; polling every 100 ms.
                     System.Windows.Forms.Application.DoEvents();
