@@ -42,8 +42,8 @@ namespace FenreVik
 
 		private void onDragDelta(object sender, DragDeltaEventArgs e)
 		{
-			Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-			Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+			this.Left += e.HorizontalChange;
+			this.Top += e.VerticalChange;
 		}
 
 
@@ -379,7 +379,7 @@ namespace FenreVik
 				Rectangle.Width = Math.Abs(x - AnchorPoint.X);
 				Rectangle.Height = Math.Abs(y - AnchorPoint.Y);
 
-				if (Rectangle.Visibility == Visibility.Collapsed)
+				if (Rectangle.Visibility != Visibility.Visible)
 				{
 					Rectangle.Visibility = Visibility.Visible;
 				}
