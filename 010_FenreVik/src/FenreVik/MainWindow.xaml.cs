@@ -62,10 +62,10 @@ namespace FenreVik
 
         private void onDragDelta(Object sender, DragDeltaEventArgs e)
         {
-            // Canvas.Left/Top take effect only when this element is hosted in a Canvas. The drag
+            // The window position is moved by the drag offset. The drag
             // thumb is hidden while maximized.
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            Left += e.HorizontalChange;
+            Top += e.VerticalChange;
         }
 
         private void Window_StateChanged_1(object sender, EventArgs e)
@@ -420,7 +420,7 @@ namespace FenreVik
                         angle = RadianToDegree(Math.Atan(deltaY / deltaX));
                     }
                     double scale = 0;
-                    scale = VideoImage.Source.Width / VideoImage.ActualWidth;
+                    scale = VideoImage.Source != null ? VideoImage.Source.Width / VideoImage.ActualWidth : 1;
                     distance = Math.Round(distance * scale, 1);
                     // Clamped to 120, the maximum of KernelSizeSlider, so a long line sets the
                     // slider to its limit.
