@@ -62,6 +62,8 @@ namespace FenreVik.ViewModel
         private Thread EncodeThread;
         private Thread SnapReturnThread;
         private Thread DeblurThread;
+        private readonly object DeblurLock = new object();
+        private int DeblurGeneration;
 
         private WindowState _MainWindowState;
         public bool CloseHandlerHandeled = false;
@@ -760,9 +762,18 @@ namespace FenreVik.ViewModel
         private void DeblurImage()
         {
 
-            // The lambda reads the fields when the thread starts, so each deblur run works on one
-            // consistent set of settings. A change made during a run starts a new run.
-            DeblurThread = new Thread(() => this.DeblurImageThreadFunction(_Brightness, _Contrast, _Gamma, _Rotation, _DeInterlace, _DeInterlaceReverse, _BlurLength, _BlurRotation, _BlurSNR));
+            // The lambda reads the fields once it holds the lock, so each deblur run works on one
+            // consistent set of settings. Runs do not overlap, and a run superseded by a later
+            // change is skipped.
+            int generation = Interlocked.Increment(ref DeblurGeneration);
+            DeblurThread = new Thread(() =>
+            {
+                lock (DeblurLock)
+                {
+                    if (generation != Thread.VolatileRead(ref DeblurGeneration)) return;
+                    this.DeblurImageThreadFunction(_Brightness, _Contrast, _Gamma, _Rotation, _DeInterlace, _DeInterlaceReverse, _BlurLength, _BlurRotation, _BlurSNR);
+                }
+            });
             DeblurThread.Name = "DeblurThread";
             // The handler is removed before it is added so that repeated calls never register it
             // twice and never raise duplicate result updates.
@@ -944,7 +955,8 @@ namespace FenreVik.ViewModel
 
                     // The table is sent on its own thread so that the pipe call does not block the
                     // UI.
-                    SnapReturnThread = new Thread(() => this.SnapReturnThreadFunction(_FrameTableShort));
+                    DataTable _FrameTableSend = this._FrameTableShort.Copy();
+                    SnapReturnThread = new Thread(() => this.SnapReturnThreadFunction(_FrameTableSend));
                     SnapReturnThread.Name = "SnapReturnThread";
 
                     // Start thread
@@ -996,10 +1008,10 @@ namespace FenreVik.ViewModel
 
                                 _dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
                                 {
-                                    // The table is cleared on the UI thread and only after the
-                                    // host accepted the call. If the call fails, the rows remain
-                                    // and are sent again with the next snap.
-                                    _FrameTableShort.Clear();
+                                    // The sent rows are removed on the UI thread and only after
+                                    // the host accepted the call. If the call fails, the rows
+                                    // remain and are sent again with the next snap.
+                                    for (int i = Math.Min(_FrameTableReturn.Rows.Count, _FrameTableShort.Rows.Count) - 1; i >= 0; i--) _FrameTableShort.Rows.RemoveAt(i);
                                 })
                                 );
                             }
