@@ -2,6 +2,7 @@
 // MotionDetector, MotionDeblur) and the native half, which was OpenCV processing.
 // - malloc, op_New, op_Delete: the C runtime heap, through NativeHeap.
 // - GetGCHandleTarget: the object behind a holder whose address the code keeps in an int.
+// - FreeGCHandle: frees the GCHandle in such a holder before it is deleted.
 // - FrameAverager*: decoding and filtering done for real by FrameAveragerNative (ffmpeg decodes,
 //   the plainest version of each OpenCV operation is computed here).
 // - MotionDetector* and MotionDeblurDeblurThumb: they work on the video or image that
@@ -34,6 +35,17 @@ namespace opencvewf
         {
             IntPtr* holder = (IntPtr*)NativeHeap.Resolve((void*)(uint)root);
             return GCHandle.FromIntPtr(*holder).Target;
+        }
+
+        /// <summary>
+        /// Frees the GCHandle kept in the holder whose low 32 bits are in root. A value that is no
+        /// holder is ignored, as op_Delete ignores it.
+        /// </summary>
+        public static void FreeGCHandle(void* root)
+        {
+            IntPtr* holder = (IntPtr*)NativeHeap.Resolve(root);
+            if (holder != null)
+                GCHandle.FromIntPtr(*holder).Free();
         }
 
         public static void FrameAveragerInit(string file, PluginFAState* plugin)

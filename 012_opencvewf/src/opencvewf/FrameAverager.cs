@@ -15,9 +15,10 @@ namespace opencvewf
 		public unsafe FrameAverager()
 		{
 			this.saveeventhandler = new opencveventhandler();
-			// Only the owner slot at 0x4 is set here. Slot 0x0 is filled by GetThumb, NextThumb or
-			// FilterThumb.
+			// Slot 0x0 starts empty and the owner slot at 0x4 is set here. Slot 0x0 is filled by
+			// GetThumb, NextThumb or FilterThumb.
 			this.Plugin = (PluginFAState*)PInvokes.malloc(232u);
+			*(EventHandlerRoot**)Plugin = null;
 			FrameAveragerRoot* rootPtr = (FrameAveragerRoot*)PInvokes.op_New(4u);
 			FrameAveragerRoot* ownerRoot;
 			
@@ -51,12 +52,17 @@ namespace opencvewf
 		{
 			// Native teardown runs before the roots at 0x4 and 0x0 are deleted, and any zero slot
 			// is skipped.
+			if (this.Plugin == null)
+			{
+				return;
+			}
 			PInvokes.FrameAveragerFree(Plugin);
 			PluginFAState* plugin = this.Plugin;
 			if (plugin != null)
 			{
 				if (*((uint*)plugin + 1 /* Class field offset: 0x4*/) != 0)
 				{
+					PInvokes.FreeGCHandle((void*)*((uint*)plugin + 1 /* Class field offset: 0x4*/));
 					PInvokes.op_Delete((void*)*((uint*)plugin + 1 /* Class field offset: 0x4*/));
 				}
 			}
@@ -65,9 +71,11 @@ namespace opencvewf
 			{
 				if (*(uint*)plugin1 != 0)
 				{
+					PInvokes.FreeGCHandle((void*)*(uint*)plugin1);
 					PInvokes.op_Delete((void*)*(uint*)plugin1);
 				}
 			}
+			this.Plugin = null;
 
 		}
 
