@@ -28,6 +28,7 @@ namespace opencvewf
         {
             ec* holder;
             this.Plugin = (PluginIMState*) Module1.malloc(0xe8);
+            *((IntPtr*) this.Plugin) = IntPtr.Zero;
             ec* pointer = (ec*) Module1.@new(4);
             bool done = false;
             try
@@ -62,10 +63,14 @@ namespace opencvewf
 
         /// <summary>
         /// Module1.afw receives the block before the pointer slots at offsets 4 and 0 are deleted.
-        /// It is called even when Plugin is zero, whereas the deletes that follow check for zero.
+        /// Nothing runs when Plugin is zero, and Plugin is cleared once the slots are deleted.
         /// </summary>
         private unsafe void FreeNative()
         {
+            if (((IntPtr) this.Plugin) == IntPtr.Zero)
+            {
+                return;
+            }
             Module1.afw(this.Plugin);
             IntPtr ptr;
             PluginIMState* plugin = this.Plugin;
@@ -74,6 +79,7 @@ namespace opencvewf
                 ptr = *((IntPtr*) (((IntPtr) plugin) + 4));
                 if (ptr != IntPtr.Zero)
                 {
+                    PInvokes.FreeGCHandle(ptr.ToPointer());
                     Module1.delete((ec*) ptr.ToPointer());
                 }
             }
@@ -84,9 +90,11 @@ namespace opencvewf
                 ptr2 = *((IntPtr*) state2);
                 if (ptr2 != IntPtr.Zero)
                 {
+                    PInvokes.FreeGCHandle(ptr2.ToPointer());
                     Module1.delete((ec*) ptr2.ToPointer());
                 }
             }
+            this.Plugin = (PluginIMState*) 0;
         }
 
         /// <summary>
@@ -221,7 +229,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.thumbFrameUpdatedHandler;
             if (handler != null)
             {
@@ -235,7 +243,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.exportUpdatedHandler;
             if (handler != null)
             {
