@@ -71,6 +71,11 @@ namespace opencvewf
 		{
 			this.DestroyPlugin();
 		}
+		private static unsafe void ReleaseRoot(void* root)
+		{
+			PInvokes.FreeGCHandle(root);
+			PInvokes.op_Delete(root);
+		}
 		private unsafe void DestroyPlugin()
 		{
 			PluginMDBLState* plugin = this.Plugin;
@@ -78,7 +83,7 @@ namespace opencvewf
 			{
 				if (*((uint*)plugin + 1 /* Class field offset: 0x4*/) != 0)
 				{
-					PInvokes.op_Delete((void*)*((uint*)plugin + 1 /* Class field offset: 0x4*/));
+					ReleaseRoot((void*)*((uint*)plugin + 1 /* Class field offset: 0x4*/));
 				}
 			}
 			PluginMDBLState* plugin1 = this.Plugin;
@@ -86,9 +91,10 @@ namespace opencvewf
 			{
 				if (*(uint*)plugin1 != 0)
 				{
-					PInvokes.op_Delete((void*)*(uint*)plugin1);
+					ReleaseRoot((void*)*(uint*)plugin1);
 				}
 			}
+			this.Plugin = null;
 			
 		}
 
@@ -121,6 +127,10 @@ namespace opencvewf
 			{
 				PInvokes.op_Delete(rootPtr);
 				throw;
+			}
+			if (*(EventHandlerRoot**)Plugin != null)
+			{
+				ReleaseRoot(*(EventHandlerRoot**)Plugin);
 			}
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 			*(double*)((int*)Plugin + 2 /* Class field offset: 0x8*/) = Brightness;
