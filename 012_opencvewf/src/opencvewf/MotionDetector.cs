@@ -15,7 +15,7 @@ namespace opencvewf
 		{
 			this.saveeventhandler = new opencveventhandler();
 			// malloc does not clear memory, so the constructor sets the owner slot at 0x4 and
-			// zeroes the fields at 0x20 and 0xC0 itself. Release later sets 0x20 to 1.
+			// zeroes the slot at 0x0 and the fields at 0x20 and 0xC0 itself. Release later sets 0x20 to 1.
 			this.Plugin = (PluginMDState*)PInvokes.malloc(232u);
 			MotionDetectorRoot* rootPtr = (MotionDetectorRoot*)PInvokes.op_New(4u);
 			MotionDetectorRoot* ownerRoot;
@@ -44,6 +44,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			*(EventHandlerRoot**)Plugin = null;
 			*(MotionDetectorRoot**)((int*)Plugin + 1 /* Class field offset: 0x4*/) = ownerRoot;
 			*((int*)Plugin + 8 /* Class field offset: 0x20*/) = 0;
 			*((int*)Plugin + 48 /* Class field offset: 0xC0*/) = 0;
@@ -59,12 +60,17 @@ namespace opencvewf
 			// Native teardown runs first, while both root slots are still in place. After it, the
 			// owner root at 0x4 and the handler root at 0x0 are deleted, and any zero slot is
 			// skipped.
+			if (this.Plugin == null)
+			{
+				return;
+			}
 			PInvokes.MotionDetectorFree(this.Plugin);
 			PluginMDState* plugin = this.Plugin;
 			if (plugin != null)
 			{
 				if (*((uint*)plugin + 1 /* Class field offset: 0x4*/) != 0)
 				{
+					PInvokes.FreeGCHandle((void*)*((uint*)plugin + 1 /* Class field offset: 0x4*/));
 					PInvokes.op_Delete((void*)*((uint*)plugin + 1 /* Class field offset: 0x4*/));
 				}
 			}
@@ -73,9 +79,11 @@ namespace opencvewf
 			{
 				if (*(uint*)plugin1 != 0)
 				{
+					PInvokes.FreeGCHandle((void*)*(uint*)plugin1);
 					PInvokes.op_Delete((void*)*(uint*)plugin1);
 				}
 			}
+			this.Plugin = null;
 		}
 
 		/// <summary>
