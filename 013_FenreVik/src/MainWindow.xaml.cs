@@ -36,8 +36,8 @@ namespace FenreVik
         
 		private void onDragDelta(object sender, DragDeltaEventArgs e)
 		{
-			Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-			Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+			Left += e.HorizontalChange;
+			Top += e.VerticalChange;
 		}
 
 		private void Window_StateChanged_1(object sender, EventArgs e)
@@ -412,7 +412,7 @@ namespace FenreVik
 				Rectangle.Width = Math.Abs(x - AnchorPoint.X);
 				Rectangle.Height = Math.Abs(y - AnchorPoint.Y);
 
-				if (Rectangle.Visibility == Visibility.Collapsed)
+				if (Rectangle.Visibility != Visibility.Visible)
 				{
 					Rectangle.Visibility = Visibility.Visible;
 				}
