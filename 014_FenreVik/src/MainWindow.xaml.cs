@@ -58,8 +58,8 @@ namespace FenreVik
 
         void onDragDelta(object sender, DragDeltaEventArgs e)
         {
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            this.Left += e.HorizontalChange;
+            this.Top += e.VerticalChange;
         }
 
         #region Brightness-Button
@@ -299,6 +299,10 @@ namespace FenreVik
 
         private void cropbox_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (_felCur == null)
+            {
+                return;
+            }
             AdornerLayer ald = AdornerLayer.GetAdornerLayer(_felCur);
             ald.Remove(_clp);
         }
