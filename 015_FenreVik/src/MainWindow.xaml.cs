@@ -22,12 +22,12 @@ namespace FenreVik
         }
 
         /// <summary>
-        /// Moves the window by the thumb's drag offset through Canvas attached properties.
+        /// Moves the window by the thumb's drag offset through its Left and Top properties.
         /// </summary>
         private void onDragDelta(object sender, DragDeltaEventArgs e)
         {
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            this.Left += e.HorizontalChange;
+            this.Top += e.VerticalChange;
 
         }
 
