@@ -754,6 +754,14 @@ namespace FenreVik.ViewModel
             }
             catch (Exception ex)
             {
+                _dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
+                {
+                    _ExportPosition = 0;
+                    OnPropertyChanged("ExportPosition");
+
+                    _ShowExport = false;
+                    OnPropertyChanged("ShowExport");
+                }));
                 System.Windows.MessageBox.Show(String.Format("ExportVideoThreadFunction:\r\nMessage: {0}\r\n InnerException: {1}",
                     ex.Message, ex.InnerException),
                     FenreVik.Properties.Resources.Error, System.Windows.MessageBoxButton.OK,
