@@ -39,6 +39,7 @@ namespace opencvewf
         {
             eb* holder;
             this.Plugin = (PluginSRState*) Module1.malloc(0xc0);
+            *((IntPtr*) this.Plugin) = IntPtr.Zero;
             eb* pointer = (eb*) Module1.@new(4);
             bool done = false;
             // If GCHandle.Alloc throws, the finally block deletes the holder. A zero allocation
@@ -87,6 +88,7 @@ namespace opencvewf
                 ptr = *((IntPtr*) (((IntPtr) plugin) + 4));
                 if (ptr != IntPtr.Zero)
                 {
+                    PInvokes.FreeGCHandle(ptr.ToPointer());
                     Module1.delete((eb*) ptr.ToPointer());
                 }
             }
@@ -97,9 +99,11 @@ namespace opencvewf
                 ptr2 = *((IntPtr*) state2);
                 if (ptr2 != IntPtr.Zero)
                 {
+                    PInvokes.FreeGCHandle(ptr2.ToPointer());
                     Module1.delete((eb*) ptr2.ToPointer());
                 }
             }
+            this.Plugin = (PluginSRState*) 0;
         }
 
         /// <summary>
@@ -113,7 +117,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.exportUpdatedHandler;
             if (handler != null)
             {
@@ -130,7 +134,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.thumbFrameUpdatedHandler;
             if (handler != null)
             {
@@ -147,7 +151,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.lrFrameUpdatedHandler;
             if (handler != null)
             {
@@ -164,7 +168,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.srFrameUpdatedHandler;
             if (handler != null)
             {

@@ -28,6 +28,7 @@ namespace opencvewf
             // The block is allocated first. The holder's address is written into it at offset 4
             // only after the try block.
             this.Plugin = (PluginVSState*) Module1.malloc(60);
+            *((IntPtr*) this.Plugin) = IntPtr.Zero;
             // The 4-byte holder receives a normal GCHandle to this object, which roots the object
             // for as long as the handle exists.
             ea* pointer = (ea*) Module1.@new(4);
@@ -78,6 +79,7 @@ namespace opencvewf
                 ptr = *((IntPtr*) (((IntPtr) plugin) + 4));
                 if (ptr != IntPtr.Zero)
                 {
+                    PInvokes.FreeGCHandle(ptr.ToPointer());
                     Module1.delete((ea*) ptr.ToPointer());
                 }
             }
@@ -86,9 +88,11 @@ namespace opencvewf
                 ptr2 = *((IntPtr*) this.Plugin);
                 if (ptr2 != IntPtr.Zero)
                 {
+                    PInvokes.FreeGCHandle(ptr2.ToPointer());
                     Module1.delete((ea*) ptr2.ToPointer());
                 }
             }
+            this.Plugin = (PluginVSState*) 0;
         }
 
         /// <summary>
@@ -160,7 +164,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.stabilizerAnalysingUpdatedHandler;
             if (handler != null)
             {
@@ -177,7 +181,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.gotFrameStabilizedHandler;
             if (handler != null)
             {
@@ -194,7 +198,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = Module1.ws(num);
+            target = (num != 0) ? Module1.ws(num) : null;
             handler = this.saveStabilizedProgressHandler;
             if (handler != null)
             {

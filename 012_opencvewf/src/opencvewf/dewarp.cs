@@ -56,11 +56,21 @@ namespace opencvewf
         {
             if (Plugin != null)
             {
-                if ((void*)Plugin->gc_event != null) Module1.delete((void*)Plugin->gc_event);
+                if ((void*)Plugin->gc_event != null)
+                {
+                    GCHandle.FromIntPtr(*(IntPtr*)Plugin->gc_event.ToPointer()).Free();
+                    Module1.delete((void*)Plugin->gc_event);
+                    Plugin->gc_event = IntPtr.Zero;
+                }
             }
             if (Plugin != null)
             {
-                if ((void*)Plugin->gc != null) Module1.delete((void*)Plugin->gc);
+                if ((void*)Plugin->gc != null)
+                {
+                    GCHandle.FromIntPtr(*(IntPtr*)Plugin->gc.ToPointer()).Free();
+                    Module1.delete((void*)Plugin->gc);
+                    Plugin->gc = IntPtr.Zero;
+                }
             }
         }
 
