@@ -11,7 +11,7 @@ using Xunit;
 namespace ForensicVideoReport.Tests
 {
     /// <summary>
-    /// The scene and frame jobs of the frames tab (MainWindowViewModel.5.cs), run through
+    /// The scene and frame jobs of the frames tab (MainWindowViewModel.Screens.cs), run through
     /// clDatabase in the order their handlers call it. Every case holds a second video whose scene
     /// and frame IDs match the first one's, so a job that reaches past its video shows.
     /// </summary>
