@@ -456,21 +456,21 @@ internal partial class Module1 {
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool afu(opencvewf.PluginIMState* p0);
+    internal static extern unsafe bool ImageManipulatorGetThumb(opencvewf.PluginIMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool afv(opencvewf.PluginIMState* p0);
+    internal static extern unsafe bool ImageManipulatorNextThumb(opencvewf.PluginIMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe partial bool afw(opencvewf.PluginIMState* p0);
+    internal static unsafe partial bool ImageManipulatorFree(opencvewf.PluginIMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool afx(opencvewf.PluginIMState* p0);
+    internal static extern unsafe bool ImageManipulatorFilterThumb(opencvewf.PluginIMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
@@ -570,12 +570,12 @@ internal partial class Module1 {
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool agr(opencvewf.PluginDWPState* p0);
+    internal static extern unsafe bool DeWarpThumb(opencvewf.PluginDWPState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool ags(opencvewf.PluginSVMState* p0);
+    internal static extern unsafe bool SVMThumb(opencvewf.PluginSVMState* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
@@ -2508,7 +2508,7 @@ internal partial class Module1 {
     
     /// <summary>
     /// Stores a GCHandle for t in the first word. A normal handle keeps t from being collected but
-    /// does not pin it. The store as an int assumes 32-bit pointers, as do ws, wt and the other
+    /// does not pin it. The store as an int assumes 32-bit pointers, as do GetEventHandler, wt and the other
     /// readers.
     /// </summary>
     internal static unsafe dz* wr(dz* a, opencvewf.opencveventhandler t) {
@@ -2523,7 +2523,7 @@ internal partial class Module1 {
     /// throw InvalidOperationException. wt is identical.
     /// </summary>
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.opencveventhandler ws(dz* a) {
+    internal static unsafe opencvewf.opencveventhandler GetEventHandler(dz* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.opencveventhandler)h.Target;

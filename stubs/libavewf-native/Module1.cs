@@ -15,7 +15,7 @@ using libavewfsave;
 internal static unsafe partial class Module1
 {
 	/// <summary>Stop flag of the capture loop.</summary>
-	public static int ew;
+	public static int CaptureStop;
 
 	private static readonly object _tableLock = new object();
 	private static readonly Dictionary<int, object> _handles = new Dictionary<int, object>();
@@ -83,7 +83,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>The libav that owns a VideoState, from the handle at VideoState+290192.</summary>
-	public static libav jb(int owner)
+	public static libav LibavFromHandle(int owner)
 	{
 		return (libav)Target(owner);
 	}
@@ -92,7 +92,7 @@ internal static unsafe partial class Module1
 	/// Turns the native event block at pts+0x54 into the libaveventhandler sent with every libavsave
 	/// event; its Frame is a copy of the block's pixels, or null when it holds none.
 	/// </summary>
-	public static object jv(int saveevent)
+	public static object SaveEventSender(int saveevent)
 	{
 		SaveEvent* ev = (SaveEvent*)Ptr(saveevent);
 		if (ev == null)
@@ -110,7 +110,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>The frame the player shows now, as a Bitmap of the video's own size.</summary>
-	public static object ja(VideoState* @is)
+	public static object CurrentFrame(VideoState* @is)
 	{
 		lock (PlayerFrameLock)
 		{
@@ -133,19 +133,19 @@ internal static unsafe partial class Module1
 	/// The check for an encrypted container hidden in the video file; an empty string when none is
 	/// found.
 	/// </summary>
-	public static string jt(string fileName)
+	public static string CheckAntiSteganoCrypt(string fileName)
 	{
 		return AntiSteganoCrypt.Check(fileName);
 	}
 
 	/// <summary>Direct3D device and surface setup: a plain stand-in, no surface is made.</summary>
-	public static void lx(VideoState* @is)
+	public static void D3DSetup(VideoState* @is)
 	{
 		@is->surface = 0;
 	}
 
 	/// <summary>Direct3D release: a plain stand-in.</summary>
-	public static void ly(VideoState* @is)
+	public static void D3DRelease(VideoState* @is)
 	{
 		@is->surface = 0;
 	}

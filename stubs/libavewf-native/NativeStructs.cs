@@ -60,7 +60,7 @@ internal struct CplNativeObj
 }
 
 /// <summary>
-/// One event of the segmenter as the native side fills it; Module1.jv turns it into a
+/// One event of the segmenter as the native side fills it; Module1.SaveEventSender turns it into a
 /// libaveventhandler. pixels is a BGR24 block of width*height*3 bytes, or 0.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]

@@ -23,7 +23,7 @@ internal static unsafe partial class Module1
 	/// </summary>
 	public static void PlayVideo(VideoState* @is, string fileName, int width, int height, long duration)
 	{
-		libav owner = jb(@is->owner);
+		libav owner = LibavFromHandle(@is->owner);
 		FFmpeg.MediaInfo info = FFmpeg.Probe(fileName);
 		if (info == null)
 		{

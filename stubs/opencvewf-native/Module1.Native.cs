@@ -1,8 +1,8 @@
 // Stand-in for the parts of Module1 (opencvewf's native half) that the decompiled source declares
 // nowhere or leaves without a body.
 // - malloc, new and delete: the C runtime heap, through NativeHeap (keyed by the low 32 bits).
-// - afw: ImageManipulator's native teardown.
-// - ws(int): the GCHandle reader for the eleven callers that hand it the int-sized slot word.
+// - ImageManipulatorFree: ImageManipulator's native teardown.
+// - GetEventHandler(int): the GCHandle reader for the eleven callers that hand it the int-sized slot word.
 // - The rest are native functions and globals that only Module1's own managed bodies use (the
 //   lens-distortion estimator, std::string, std::vector and cv::Ptr internals). No public member
 //   reaches them; they are declared here as the native code they were, not written.
@@ -32,15 +32,15 @@ internal partial class Module1
     /// Releases what ImageManipulatorInit opened. That member opens a video only for callers that
     /// are not part of this build, so the block has nothing to release.
     /// </summary>
-    internal static unsafe partial bool afw(opencvewf.PluginIMState* p0)
+    internal static unsafe partial bool ImageManipulatorFree(opencvewf.PluginIMState* p0)
     {
         return true;
     }
 
     /// <summary>The slot word holds the low 32 bits of a holder made by new.</summary>
-    internal static unsafe opencvewf.opencveventhandler ws(int a)
+    internal static unsafe opencvewf.opencveventhandler GetEventHandler(int a)
     {
-        return ws((dz*)NativeHeap.Resolve((void*)(uint)a));
+        return GetEventHandler((dz*)NativeHeap.Resolve((void*)(uint)a));
     }
 
     // Globals of the lens-distortion estimator.

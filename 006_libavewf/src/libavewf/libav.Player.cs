@@ -29,7 +29,7 @@ namespace libavewf
 				state->volume = volume;
 				state->seekpercent = -1;
 				state->owner = Module1.Handle(this);
-				Module1.lx(state);
+				Module1.D3DSetup(state);
 				@is = state;
 				_playThread = Thread.CurrentThread;
 			}

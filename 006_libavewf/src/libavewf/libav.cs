@@ -161,7 +161,7 @@ namespace libavewf
 			*(int*)((IntPtr)((void*)@is) + 290196) = 5;
 			// The status is written before the update is raised, so a handler that reads it sees 5
 			// rather than the old value.
-			Module1.jb(*(int*)((IntPtr)((void*)@is) + 290192)).InvokeVideoStateUpdate();
+			Module1.LibavFromHandle(*(int*)((IntPtr)((void*)@is) + 290192)).InvokeVideoStateUpdate();
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -182,12 +182,12 @@ namespace libavewf
 
 		public unsafe void libav_D3DSetup()
 		{
-			Module1.lx(@is);
+			Module1.D3DSetup(@is);
 		}
 
 		public unsafe void libav_D3DRelease()
 		{
-			Module1.ly(@is);
+			Module1.D3DRelease(@is);
 		}
 
 		public unsafe void InvokeVideoStateUpdate()
@@ -205,9 +205,9 @@ namespace libavewf
 		public unsafe void InvokeVideoNewBitmap()
 		{
 			EventArgs eventArgs = new EventArgs();
-			// Module1.ja is called even when there are no subscribers, because it runs before the
+			// Module1.CurrentFrame is called even when there are no subscribers, because it runs before the
 			// handler check.
-			object sender = Module1.ja(@is);
+			object sender = Module1.CurrentFrame(@is);
 			EventHandler eventHandler = videoNewBitmap;
 			if (eventHandler != null)
 			{

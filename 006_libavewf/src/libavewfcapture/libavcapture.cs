@@ -38,9 +38,9 @@ namespace libavewfcapture
 
 		public void libavcapture_stop()
 		{
-			// This only sets the static flag Module1.ew to 1 and returns without waiting. The flag
+			// This only sets the static flag Module1.CaptureStop to 1 and returns without waiting. The flag
 			// is shared by every instance.
-			Module1.ew = 1;
+			Module1.CaptureStop = 1;
 		}
 
 		public void Dispose()

@@ -5,7 +5,7 @@ using System.IO;
 namespace libavewfsave
 {
 	/// <summary>
-	/// The check behind CheckAntiSteganoCrypt (reached through Module1.jt): looks for an
+	/// The check behind libavsave.CheckAntiSteganoCrypt, through Module1: looks for an
 	/// encrypted container hidden inside a video file. Such a container (TrueCrypt/VeraCrypt style)
 	/// is random-looking data in whole 512-byte sectors that the video's own index never points at:
 	/// data appended after the end of the container (RIFF/AVI, ISO media MP4/MOV), or the unreferenced

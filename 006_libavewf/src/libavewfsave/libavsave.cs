@@ -157,7 +157,7 @@ namespace libavewfsave
 
         public string CheckAntiSteganoCrypt(string fileName, int FileID, int Position)
         {
-            return Module1.jt(fileName);
+            return Module1.CheckAntiSteganoCrypt(fileName);
         }
 
         public unsafe void InvokeProcessUpdate()
@@ -168,7 +168,7 @@ namespace libavewfsave
             EventHandler handler = this.ProgressUpdate;
             if (handler != null)
             {
-                object sender = Module1.jv(num);
+                object sender = Module1.SaveEventSender(num);
                 EventArgs e = new EventArgs();
                 handler(sender, e);
             }
@@ -180,7 +180,7 @@ namespace libavewfsave
             EventHandler handler = this.NewVideoBitmap;
             if (handler != null)
             {
-                object sender = Module1.jv(num);
+                object sender = Module1.SaveEventSender(num);
                 EventArgs e = new EventArgs();
                 handler(sender, e);
             }

@@ -62,7 +62,7 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Module1.afw receives the block before the pointer slots at offsets 4 and 0 are deleted.
+        /// Module1.ImageManipulatorFree receives the block before the pointer slots at offsets 4 and 0 are deleted.
         /// Nothing runs when Plugin is zero, and Plugin is cleared once the slots are deleted.
         /// </summary>
         private unsafe void FreeNative()
@@ -71,7 +71,7 @@ namespace opencvewf
             {
                 return;
             }
-            Module1.afw(this.Plugin);
+            Module1.ImageManipulatorFree(this.Plugin);
             IntPtr ptr;
             PluginIMState* plugin = this.Plugin;
             if (((IntPtr) plugin) != IntPtr.Zero)
@@ -113,7 +113,7 @@ namespace opencvewf
 
         /// <summary>
         /// Stores a new saveeventhandler holder in slot 0 and Position at 0x48, widened to a 64-bit
-        /// value. Both writes happen before Module1.afu receives the block.
+        /// value. Both writes happen before Module1.ImageManipulatorGetThumb receives the block.
         /// </summary>
         public unsafe void GetThumb(int Position)
         {
@@ -146,12 +146,12 @@ namespace opencvewf
             }
             *((dz**) this.Plugin) = holder;
             *((long*) (((IntPtr) this.Plugin) + 0x48)) = Position;
-            Module1.afu(this.Plugin);
+            Module1.ImageManipulatorGetThumb(this.Plugin);
         }
 
         /// <summary>
         /// Same holder setup as GetThumb, but the position at 0x48 keeps its previous value before
-        /// Module1.afv runs.
+        /// Module1.ImageManipulatorNextThumb runs.
         /// </summary>
         public unsafe void NextThumb()
         {
@@ -181,11 +181,11 @@ namespace opencvewf
                 }
             }
             *((dz**) this.Plugin) = holder;
-            Module1.afv(this.Plugin);
+            Module1.ImageManipulatorNextThumb(this.Plugin);
         }
 
         /// <summary>
-        /// Same holder setup as GetThumb, then Module1.afx runs. The position at 0x48 is left
+        /// Same holder setup as GetThumb, then Module1.ImageManipulatorFilterThumb runs. The position at 0x48 is left
         /// unchanged.
         /// </summary>
         public unsafe void FilterThumb()
@@ -216,7 +216,7 @@ namespace opencvewf
                 }
             }
             *((dz**) this.Plugin) = holder;
-            Module1.afx(this.Plugin);
+            Module1.ImageManipulatorFilterThumb(this.Plugin);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.thumbFrameUpdatedHandler;
             if (handler != null)
             {
@@ -243,7 +243,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.exportUpdatedHandler;
             if (handler != null)
             {

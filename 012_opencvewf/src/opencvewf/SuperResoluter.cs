@@ -107,7 +107,7 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Raises ExportUpdated with a sender that Module1.ws builds from the int in slot 0. The
+        /// Raises ExportUpdated with a sender that Module1.GetEventHandler builds from the int in slot 0. The
         /// local copy of the handler keeps a concurrent unsubscribe from nulling it after the
         /// check.
         /// </summary>
@@ -117,7 +117,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.exportUpdatedHandler;
             if (handler != null)
             {
@@ -134,7 +134,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.thumbFrameUpdatedHandler;
             if (handler != null)
             {
@@ -151,7 +151,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.lrFrameUpdatedHandler;
             if (handler != null)
             {
@@ -168,7 +168,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.srFrameUpdatedHandler;
             if (handler != null)
             {

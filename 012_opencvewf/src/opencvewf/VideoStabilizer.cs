@@ -154,7 +154,7 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Raises StabilizerAnalysingUpdated with a sender that Module1.ws builds from the int in
+        /// Raises StabilizerAnalysingUpdated with a sender that Module1.GetEventHandler builds from the int in
         /// slot 0. The handler is copied to a local first, so a concurrent remove cannot null it
         /// between the check and the call.
         /// </summary>
@@ -164,7 +164,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.stabilizerAnalysingUpdatedHandler;
             if (handler != null)
             {
@@ -181,7 +181,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.gotFrameStabilizedHandler;
             if (handler != null)
             {
@@ -198,7 +198,7 @@ namespace opencvewf
             EventHandler handler;
             EventArgs args = new EventArgs();
             int num = *((int*) this.Plugin);
-            target = (num != 0) ? Module1.ws(num) : null;
+            target = (num != 0) ? Module1.GetEventHandler(num) : null;
             handler = this.saveStabilizedProgressHandler;
             if (handler != null)
             {

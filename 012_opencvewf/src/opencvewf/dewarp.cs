@@ -97,7 +97,7 @@ namespace opencvewf
             Plugin->py4 = py4;
             Plugin->ppx = ppx;
             Plugin->ppy = ppy;
-            Module1.agr(Plugin);
+            Module1.DeWarpThumb(Plugin);
         }
 
         public unsafe void DeWarpThumb(double Brightness, double Contrast, double Gamma, int Rotation, int Deinterlace, int DeinterlaceReverse, double length, double rotation, double blursnr)
@@ -113,16 +113,16 @@ namespace opencvewf
             Plugin->blur_rotation = rotation;
             // Truncates toward zero: 12.9 becomes 12.
             Plugin->blur_snr = (int)blursnr;
-            Module1.agr(Plugin);
+            Module1.DeWarpThumb(Plugin);
         }
 
         public unsafe void InvokeThumbFrameUpdate()
         {
             int handleCell = Plugin->gc.ToInt32();
             EventArgs e = new EventArgs();
-            // Handlers receive whatever Module1.ws returns for the gc cell as sender, not this
+            // Handlers receive whatever Module1.GetEventHandler returns for the gc cell as sender, not this
             // instance.
-            object sender = Module1.ws(handleCell);
+            object sender = Module1.GetEventHandler(handleCell);
             EventHandler handler = ThumbFrameUpdated;
             if (handler != null) handler(sender, e);
         }

@@ -84,14 +84,14 @@ namespace opencvewf
             Plugin->Rotation = -Rotation;
             Plugin->Deinterlace = Deinterlace;
             Plugin->DeinterlaceReverse = DeinterlaceReverse;
-            Module1.ags(Plugin);
+            Module1.SVMThumb(Plugin);
         }
 
         public unsafe void InvokeThumbFrameUpdate()
         {
             int handleCell = Plugin->gc.ToInt32();
             EventArgs e = new EventArgs();
-            object sender = Module1.ws(handleCell);
+            object sender = Module1.GetEventHandler(handleCell);
             // A local copy means an unsubscribe between the check and the call cannot null the
             // delegate.
             EventHandler handler = ThumbFrameUpdated;
