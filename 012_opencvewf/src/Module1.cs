@@ -2119,18 +2119,18 @@ internal partial class Module1 {
     }
     
     /// <summary>
-    /// A value of 1 at offset 24 suppresses the update. Word 0 is read through wt and the word at
-    /// offset 4 through wu. The fields are copied onto the handler before the Invoke call, so the
-    /// managed side reads this call's values.
+    /// A value of 1 at offset 24 suppresses the update. Word 0 is read through GetEventHandler and
+    /// the word at offset 4 through GetVideoStabilizer. The fields are copied onto the handler
+    /// before the Invoke call, so the managed side reads this call's values.
     /// </summary>
     internal static unsafe void uu(opencvewf.PluginVSState* Plugin) {
         if (*(int*)((nint)Plugin + 24) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).Progress = *(int*)((nint)Plugin + 8);
-            wt(h).ProgressMax = *(int*)((nint)Plugin + 12);
-            wt(h).duration = *(int*)((nint)Plugin + 52);
-            wu((ea*)*(int*)((nint)Plugin + 4)).InvokeProcessUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).Progress = *(int*)((nint)Plugin + 8);
+            GetEventHandler(h).ProgressMax = *(int*)((nint)Plugin + 12);
+            GetEventHandler(h).duration = *(int*)((nint)Plugin + 52);
+            GetVideoStabilizer((VideoStabilizerHolder*)*(int*)((nint)Plugin + 4)).InvokeProcessUpdate();
         }
     }
     
@@ -2139,31 +2139,31 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe void uw(opencvewf.PluginVSState* Plugin) {
         if (*(int*)((nint)Plugin + 24) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).SaveProgress = *(int*)((nint)Plugin + 16);
-            wt(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
-            wu((ea*)*(int*)((nint)Plugin + 4)).InvokeSaveStabilizedUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).SaveProgress = *(int*)((nint)Plugin + 16);
+            GetEventHandler(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
+            GetVideoStabilizer((VideoStabilizerHolder*)*(int*)((nint)Plugin + 4)).InvokeSaveStabilizedUpdate();
         }
     }
     
     internal static unsafe void va(opencvewf.PluginSRState* Plugin) {
         if (*(int*)((nint)Plugin + 24) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).SaveProgress = *(int*)((nint)Plugin + 16);
-            wt(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
-            wv((eb*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).SaveProgress = *(int*)((nint)Plugin + 16);
+            GetEventHandler(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
+            GetSuperResoluter((SuperResoluterHolder*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
         }
     }
 
     internal static unsafe void vd(opencvewf.PluginIMState* Plugin) {
         if (*(int*)((nint)Plugin + 24) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).SaveProgress = *(int*)((nint)Plugin + 16);
-            wt(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
-            ww((ec*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).SaveProgress = *(int*)((nint)Plugin + 16);
+            GetEventHandler(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
+            GetImageManipulator((ImageManipulatorHolder*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
         }
     }
 
@@ -2173,21 +2173,21 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe void vf(opencvewf.PluginMDState* Plugin) {
         if (*(int*)((nint)Plugin + 32) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).SaveProgress = *(int*)((nint)Plugin + 16);
-            wt(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
-            wx((ed*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).SaveProgress = *(int*)((nint)Plugin + 16);
+            GetEventHandler(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
+            GetMotionDetector((MotionDetectorHolder*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
         }
     }
 
     internal static unsafe void vg(opencvewf.PluginMDState* Plugin) {
         if (*(int*)((nint)Plugin + 32) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).ScanProgress = *(int*)((nint)Plugin + 24);
-            wt(h).ScanProgressMax = *(int*)((nint)Plugin + 28);
-            wx((ed*)*(int*)((nint)Plugin + 4)).InvokeScanUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).ScanProgress = *(int*)((nint)Plugin + 24);
+            GetEventHandler(h).ScanProgressMax = *(int*)((nint)Plugin + 28);
+            GetMotionDetector((MotionDetectorHolder*)*(int*)((nint)Plugin + 4)).InvokeScanUpdate();
         }
     }
 
@@ -2196,11 +2196,11 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe void vl(opencvewf.PluginFAState* Plugin) {
         if (*(int*)((nint)Plugin + 32) != 1) {
-            dz* h;
-            h = (dz*)*(int*)Plugin;
-            wt(h).SaveProgress = *(int*)((nint)Plugin + 16);
-            wt(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
-            wz((ef*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
+            EventHandlerHolder* h;
+            h = (EventHandlerHolder*)*(int*)Plugin;
+            GetEventHandler(h).SaveProgress = *(int*)((nint)Plugin + 16);
+            GetEventHandler(h).SaveProgressMax = *(int*)((nint)Plugin + 20);
+            GetFrameAverager((FrameAveragerHolder*)*(int*)((nint)Plugin + 4)).InvokeSaveUpdate();
         }
     }
 
@@ -2508,10 +2508,10 @@ internal partial class Module1 {
     
     /// <summary>
     /// Stores a GCHandle for t in the first word. A normal handle keeps t from being collected but
-    /// does not pin it. The store as an int assumes 32-bit pointers, as do GetEventHandler, wt and the other
-    /// readers.
+    /// does not pin it. The store as an int assumes 32-bit pointers, as do GetEventHandler, wt and
+    /// the other readers.
     /// </summary>
-    internal static unsafe dz* wr(dz* a, opencvewf.opencveventhandler t) {
+    internal static unsafe EventHandlerHolder* SetEventHandler(EventHandlerHolder* a, opencvewf.opencveventhandler t) {
         System.IntPtr h;
         h = (System.IntPtr)GCHandle.Alloc(t);
         *(int*)a = (int)h.ToPointer();
@@ -2519,71 +2519,71 @@ internal partial class Module1 {
     }
     
     /// <summary>
-    /// Turns the first word back into the GCHandle made by wr. A zero word makes the conversion
-    /// throw InvalidOperationException. wt is identical.
+    /// Turns the first word back into the GCHandle made by SetEventHandler. A zero word makes the
+    /// conversion throw InvalidOperationException. wt is identical.
     /// </summary>
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.opencveventhandler GetEventHandler(dz* a) {
+    internal static unsafe opencvewf.opencveventhandler GetEventHandler(EventHandlerHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.opencveventhandler)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.opencveventhandler wt(dz* a) {
+    internal static unsafe opencvewf.opencveventhandler wt(EventHandlerHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.opencveventhandler)h.Target;
     }
     
     /// <summary>
-    /// Same read as wt, with the cast throwing InvalidCastException if the handle holds another
-    /// type. wv to xa differ only in the target type.
+    /// Same read as GetEventHandler, with the cast throwing InvalidCastException if the handle holds another
+    /// type. GetSuperResoluter to GetSVM differ only in the target type.
     /// </summary>
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.VideoStabilizer wu(ea* a) {
+    internal static unsafe opencvewf.VideoStabilizer GetVideoStabilizer(VideoStabilizerHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.VideoStabilizer)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.SuperResoluter wv(eb* a) {
+    internal static unsafe opencvewf.SuperResoluter GetSuperResoluter(SuperResoluterHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.SuperResoluter)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.ImageManipulator ww(ec* a) {
+    internal static unsafe opencvewf.ImageManipulator GetImageManipulator(ImageManipulatorHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.ImageManipulator)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.MotionDetector wx(ed* a) {
+    internal static unsafe opencvewf.MotionDetector GetMotionDetector(MotionDetectorHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.MotionDetector)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.MotionDeblur wy(ee* a) {
+    internal static unsafe opencvewf.MotionDeblur GetMotionDeblur(MotionDeblurHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.MotionDeblur)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.FrameAverager wz(ef* a) {
+    internal static unsafe opencvewf.FrameAverager GetFrameAverager(FrameAveragerHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.FrameAverager)h.Target;
     }
     
     [SecuritySafeCritical]
-    internal static unsafe opencvewf.SVM xa(eh* a) {
+    internal static unsafe opencvewf.SVM GetSVM(SVMHolder* a) {
         System.IntPtr t = new System.IntPtr(*(int*)a);
         GCHandle h = (GCHandle)t;
         return (opencvewf.SVM)h.Target;

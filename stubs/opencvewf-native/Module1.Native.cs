@@ -40,7 +40,7 @@ internal partial class Module1
     /// <summary>The slot word holds the low 32 bits of a holder made by new.</summary>
     internal static unsafe opencvewf.opencveventhandler GetEventHandler(int a)
     {
-        return GetEventHandler((dz*)NativeHeap.Resolve((void*)(uint)a));
+        return GetEventHandler((EventHandlerHolder*)NativeHeap.Resolve((void*)(uint)a));
     }
 
     // Globals of the lens-distortion estimator.

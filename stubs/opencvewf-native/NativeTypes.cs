@@ -107,17 +107,16 @@ namespace g
     [StructLayout(LayoutKind.Sequential, Size = 2308)] internal struct ImageFrameSource { }
 }
 
-// Holders of one GCHandle word each (made by new(4)): dz for the event handler, ea..eh for the
-// owning VideoStabilizer, SuperResoluter, ImageManipulator, MotionDetector, MotionDeblur,
-// FrameAverager and SVM.
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dz { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ea { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct eb { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ec { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ed { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ee { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ef { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct eh { }
+// Holders of one GCHandle word each (made by new(4)): one for the event handler, and one for
+// each owning class.
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct EventHandlerHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct VideoStabilizerHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct SuperResoluterHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ImageManipulatorHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct MotionDetectorHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct MotionDeblurHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct FrameAveragerHolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct SVMHolder { }
 [StructLayout(LayoutKind.Sequential, Size = 112)] internal struct _IplImage { }
 [StructLayout(LayoutKind.Sequential)] internal struct CvSize { public int width; public int height; }
 [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct type_info { }

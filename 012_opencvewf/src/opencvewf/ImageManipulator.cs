@@ -26,10 +26,10 @@ namespace opencvewf
         /// </summary>
         public unsafe ImageManipulator()
         {
-            ec* holder;
+            ImageManipulatorHolder* holder;
             this.Plugin = (PluginIMState*) Module1.malloc(0xe8);
             *((IntPtr*) this.Plugin) = IntPtr.Zero;
-            ec* pointer = (ec*) Module1.@new(4);
+            ImageManipulatorHolder* pointer = (ImageManipulatorHolder*) Module1.@new(4);
             bool done = false;
             try
             {
@@ -42,7 +42,7 @@ namespace opencvewf
                 }
                 else
                 {
-                    holder = (ec*) 0;
+                    holder = (ImageManipulatorHolder*) 0;
                     done = true;
                 }
             }
@@ -53,7 +53,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
-            *((ec**) (((IntPtr) this.Plugin) + 4)) = holder;
+            *((ImageManipulatorHolder**) (((IntPtr) this.Plugin) + 4)) = holder;
         }
 
         private void Destroy()
@@ -80,7 +80,7 @@ namespace opencvewf
                 if (ptr != IntPtr.Zero)
                 {
                     PInvokes.FreeGCHandle(ptr.ToPointer());
-                    Module1.delete((ec*) ptr.ToPointer());
+                    Module1.delete((ImageManipulatorHolder*) ptr.ToPointer());
                 }
             }
             PluginIMState* state2 = this.Plugin;
@@ -91,7 +91,7 @@ namespace opencvewf
                 if (ptr2 != IntPtr.Zero)
                 {
                     PInvokes.FreeGCHandle(ptr2.ToPointer());
-                    Module1.delete((ec*) ptr2.ToPointer());
+                    Module1.delete((ImageManipulatorHolder*) ptr2.ToPointer());
                 }
             }
             this.Plugin = (PluginIMState*) 0;
@@ -117,8 +117,8 @@ namespace opencvewf
         /// </summary>
         public unsafe void GetThumb(int Position)
         {
-            dz* holder;
-            dz* pointer = (dz*) Module1.@new(4);
+            EventHandlerHolder* holder;
+            EventHandlerHolder* pointer = (EventHandlerHolder*) Module1.@new(4);
             bool done = false;
             // If GCHandle.Alloc throws, the finally block deletes the holder. A zero allocation
             // leaves a null holder in slot 0.
@@ -133,7 +133,7 @@ namespace opencvewf
                 }
                 else
                 {
-                    holder = (dz*) 0;
+                    holder = (EventHandlerHolder*) 0;
                     done = true;
                 }
             }
@@ -144,7 +144,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
-            *((dz**) this.Plugin) = holder;
+            *((EventHandlerHolder**) this.Plugin) = holder;
             *((long*) (((IntPtr) this.Plugin) + 0x48)) = Position;
             Module1.ImageManipulatorGetThumb(this.Plugin);
         }
@@ -155,8 +155,8 @@ namespace opencvewf
         /// </summary>
         public unsafe void NextThumb()
         {
-            dz* holder;
-            dz* pointer = (dz*) Module1.@new(4);
+            EventHandlerHolder* holder;
+            EventHandlerHolder* pointer = (EventHandlerHolder*) Module1.@new(4);
             bool done = false;
             try
             {
@@ -169,7 +169,7 @@ namespace opencvewf
                 }
                 else
                 {
-                    holder = (dz*) 0;
+                    holder = (EventHandlerHolder*) 0;
                     done = true;
                 }
             }
@@ -180,7 +180,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
-            *((dz**) this.Plugin) = holder;
+            *((EventHandlerHolder**) this.Plugin) = holder;
             Module1.ImageManipulatorNextThumb(this.Plugin);
         }
 
@@ -190,8 +190,8 @@ namespace opencvewf
         /// </summary>
         public unsafe void FilterThumb()
         {
-            dz* holder;
-            dz* pointer = (dz*) Module1.@new(4);
+            EventHandlerHolder* holder;
+            EventHandlerHolder* pointer = (EventHandlerHolder*) Module1.@new(4);
             bool done = false;
             try
             {
@@ -204,7 +204,7 @@ namespace opencvewf
                 }
                 else
                 {
-                    holder = (dz*) 0;
+                    holder = (EventHandlerHolder*) 0;
                     done = true;
                 }
             }
@@ -215,7 +215,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
-            *((dz**) this.Plugin) = holder;
+            *((EventHandlerHolder**) this.Plugin) = holder;
             Module1.ImageManipulatorFilterThumb(this.Plugin);
         }
 

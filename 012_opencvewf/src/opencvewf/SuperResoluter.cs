@@ -37,10 +37,10 @@ namespace opencvewf
         /// </summary>
         public unsafe SuperResoluter()
         {
-            eb* holder;
+            SuperResoluterHolder* holder;
             this.Plugin = (PluginSRState*) Module1.malloc(0xc0);
             *((IntPtr*) this.Plugin) = IntPtr.Zero;
-            eb* pointer = (eb*) Module1.@new(4);
+            SuperResoluterHolder* pointer = (SuperResoluterHolder*) Module1.@new(4);
             bool done = false;
             // If GCHandle.Alloc throws, the finally block deletes the holder. A zero allocation
             // stores a null holder instead.
@@ -55,7 +55,7 @@ namespace opencvewf
                 }
                 else
                 {
-                    holder = (eb*) 0;
+                    holder = (SuperResoluterHolder*) 0;
                     done = true;
                 }
             }
@@ -66,7 +66,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
-            *((eb**) (((IntPtr) this.Plugin) + 4)) = holder;
+            *((SuperResoluterHolder**) (((IntPtr) this.Plugin) + 4)) = holder;
             *((int*) (((IntPtr) this.Plugin) + 0xa8)) = 20;
         }
 
@@ -89,7 +89,7 @@ namespace opencvewf
                 if (ptr != IntPtr.Zero)
                 {
                     PInvokes.FreeGCHandle(ptr.ToPointer());
-                    Module1.delete((eb*) ptr.ToPointer());
+                    Module1.delete((SuperResoluterHolder*) ptr.ToPointer());
                 }
             }
             PluginSRState* state2 = this.Plugin;
@@ -100,7 +100,7 @@ namespace opencvewf
                 if (ptr2 != IntPtr.Zero)
                 {
                     PInvokes.FreeGCHandle(ptr2.ToPointer());
-                    Module1.delete((eb*) ptr2.ToPointer());
+                    Module1.delete((SuperResoluterHolder*) ptr2.ToPointer());
                 }
             }
             this.Plugin = (PluginSRState*) 0;

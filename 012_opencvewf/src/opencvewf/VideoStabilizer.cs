@@ -24,14 +24,14 @@ namespace opencvewf
 
         public unsafe VideoStabilizer()
         {
-            ea* holder;
+            VideoStabilizerHolder* holder;
             // The block is allocated first. The holder's address is written into it at offset 4
             // only after the try block.
             this.Plugin = (PluginVSState*) Module1.malloc(60);
             *((IntPtr*) this.Plugin) = IntPtr.Zero;
             // The 4-byte holder receives a normal GCHandle to this object, which roots the object
             // for as long as the handle exists.
-            ea* pointer = (ea*) Module1.@new(4);
+            VideoStabilizerHolder* pointer = (VideoStabilizerHolder*) Module1.@new(4);
             bool done = false;
             // If GCHandle.Alloc throws, done stays false and the finally block deletes the holder.
             // When the holder allocation returns zero, a null holder is stored at offset 4.
@@ -46,7 +46,7 @@ namespace opencvewf
                 }
                 else
                 {
-                    holder = (ea*) 0;
+                    holder = (VideoStabilizerHolder*) 0;
                     done = true;
                 }
             }
@@ -57,7 +57,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
-            *((ea**) (((IntPtr) this.Plugin) + 4)) = holder;
+            *((VideoStabilizerHolder**) (((IntPtr) this.Plugin) + 4)) = holder;
         }
 
         private void Destroy()
@@ -80,7 +80,7 @@ namespace opencvewf
                 if (ptr != IntPtr.Zero)
                 {
                     PInvokes.FreeGCHandle(ptr.ToPointer());
-                    Module1.delete((ea*) ptr.ToPointer());
+                    Module1.delete((VideoStabilizerHolder*) ptr.ToPointer());
                 }
             }
             if (((IntPtr) ( this.Plugin )) != IntPtr.Zero)
@@ -89,7 +89,7 @@ namespace opencvewf
                 if (ptr2 != IntPtr.Zero)
                 {
                     PInvokes.FreeGCHandle(ptr2.ToPointer());
-                    Module1.delete((ea*) ptr2.ToPointer());
+                    Module1.delete((VideoStabilizerHolder*) ptr2.ToPointer());
                 }
             }
             this.Plugin = (PluginVSState*) 0;
