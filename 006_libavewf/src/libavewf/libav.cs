@@ -168,8 +168,7 @@ namespace libavewf
 		public unsafe bool libav_video_ismute()
 		{
 			// Any nonzero flag reports muted, the same test the toggle uses.
-			int result = ((*(int*)((IntPtr)((void*)@is) + 290096) != 0) ? 1 : 0);
-			return (byte)result != 0;
+			return *(int*)((IntPtr)((void*)@is) + 290096) != 0;
 		}
 
 		public unsafe IntPtr libav_surface()

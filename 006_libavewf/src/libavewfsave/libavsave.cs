@@ -103,22 +103,22 @@ namespace libavewfsave
         /// </summary>
         public string GetMetaTitle()
         {
-            return MetaTitle != null ? MetaTitle : null;
+            return MetaTitle;
         }
 
         public string GetMetaComment()
         {
-            return MetaComment != null ? MetaComment : null;
+            return MetaComment;
         }
 
         public string GetMetaCopyright()
         {
-            return MetaCopyright != null ? MetaCopyright : null;
+            return MetaCopyright;
         }
 
         public string GetMetaAuthor()
         {
-            return MetaAuthor != null ? MetaAuthor : null;
+            return MetaAuthor;
         }
 
         [HandleProcessCorruptedStateExceptions]
