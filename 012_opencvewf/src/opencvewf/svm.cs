@@ -51,25 +51,30 @@ namespace opencvewf
             return new IntPtr(cell);
         }
 
+        /// <summary>
+        /// Frees the GCHandle in a cell made by NewHandleCell, deletes the cell and clears the
+        /// field, so a second release finds nothing. A zero field is skipped.
+        /// </summary>
+        private static unsafe void ReleaseHandleCell(ref IntPtr cell)
+        {
+            if ((void*)cell == null)
+            {
+                return;
+            }
+            GCHandle.FromIntPtr(*(IntPtr*)cell.ToPointer()).Free();
+            Module1.delete((void*)cell);
+            cell = IntPtr.Zero;
+        }
+
         private unsafe void ReleaseHandles()
         {
             if (Plugin != null)
             {
-                if ((void*)Plugin->gc_event != null)
-                {
-                    GCHandle.FromIntPtr(*(IntPtr*)Plugin->gc_event.ToPointer()).Free();
-                    Module1.delete((void*)Plugin->gc_event);
-                    Plugin->gc_event = IntPtr.Zero;
-                }
+                ReleaseHandleCell(ref Plugin->gc_event);
             }
             if (Plugin != null)
             {
-                if ((void*)Plugin->gc != null)
-                {
-                    GCHandle.FromIntPtr(*(IntPtr*)Plugin->gc.ToPointer()).Free();
-                    Module1.delete((void*)Plugin->gc);
-                    Plugin->gc = IntPtr.Zero;
-                }
+                ReleaseHandleCell(ref Plugin->gc);
             }
         }
 
