@@ -2537,8 +2537,8 @@ internal partial class Module1 {
     }
     
     /// <summary>
-    /// Same read as GetEventHandler, with the cast throwing InvalidCastException if the handle holds another
-    /// type. GetSuperResoluter to GetSVM differ only in the target type.
+    /// Same read as GetEventHandler, with the cast throwing InvalidCastException if the handle
+    /// holds another type. GetSuperResoluter to GetSVM differ only in the target type.
     /// </summary>
     [SecuritySafeCritical]
     internal static unsafe opencvewf.VideoStabilizer GetVideoStabilizer(VideoStabilizerHolder* a) {

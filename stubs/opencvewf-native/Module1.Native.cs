@@ -2,7 +2,8 @@
 // nowhere or leaves without a body.
 // - malloc, new and delete: the C runtime heap, through NativeHeap (keyed by the low 32 bits).
 // - ImageManipulatorFree: ImageManipulator's native teardown.
-// - GetEventHandler(int): the GCHandle reader for the eleven callers that hand it the int-sized slot word.
+// - GetEventHandler(int): the GCHandle reader for the eleven callers that hand it the int-sized
+//   slot word.
 // - The rest are native functions and globals that only Module1's own managed bodies use (the
 //   lens-distortion estimator, std::string, std::vector and cv::Ptr internals). No public member
 //   reaches them; they are declared here as the native code they were, not written.

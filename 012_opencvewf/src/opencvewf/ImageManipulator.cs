@@ -62,8 +62,9 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Module1.ImageManipulatorFree receives the block before the pointer slots at offsets 4 and 0 are deleted.
-        /// Nothing runs when Plugin is zero, and Plugin is cleared once the slots are deleted.
+        /// Module1.ImageManipulatorFree receives the block before the pointer slots at offsets 4
+        /// and 0 are deleted. Nothing runs when Plugin is zero, and Plugin is cleared once the
+        /// slots are deleted.
         /// </summary>
         private unsafe void FreeNative()
         {
@@ -185,8 +186,8 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Same holder setup as GetThumb, then Module1.ImageManipulatorFilterThumb runs. The position at 0x48 is left
-        /// unchanged.
+        /// Same holder setup as GetThumb, then Module1.ImageManipulatorFilterThumb runs. The
+        /// position at 0x48 is left unchanged.
         /// </summary>
         public unsafe void FilterThumb()
         {

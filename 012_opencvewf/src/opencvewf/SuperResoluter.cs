@@ -107,9 +107,9 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Raises ExportUpdated with a sender that Module1.GetEventHandler builds from the int in slot 0. The
-        /// local copy of the handler keeps a concurrent unsubscribe from nulling it after the
-        /// check.
+        /// Raises ExportUpdated with a sender that Module1.GetEventHandler builds from the int in
+        /// slot 0. The local copy of the handler keeps a concurrent unsubscribe from nulling it
+        /// after the check.
         /// </summary>
         public unsafe void InvokeSaveUpdate()
         {

@@ -154,9 +154,9 @@ namespace opencvewf
         }
 
         /// <summary>
-        /// Raises StabilizerAnalysingUpdated with a sender that Module1.GetEventHandler builds from the int in
-        /// slot 0. The handler is copied to a local first, so a concurrent remove cannot null it
-        /// between the check and the call.
+        /// Raises StabilizerAnalysingUpdated with a sender that Module1.GetEventHandler builds from
+        /// the int in slot 0. The handler is copied to a local first, so a concurrent remove cannot
+        /// null it between the check and the call.
         /// </summary>
         public unsafe void InvokeProcessUpdate()
         {

@@ -125,8 +125,8 @@ namespace opencvewf
         {
             int handleCell = Plugin->gc.ToInt32();
             EventArgs e = new EventArgs();
-            // Handlers receive whatever Module1.GetEventHandler returns for the gc cell as sender, not this
-            // instance.
+            // Handlers receive whatever Module1.GetEventHandler returns for the gc cell as sender,
+            // not this instance.
             object sender = Module1.GetEventHandler(handleCell);
             EventHandler handler = ThumbFrameUpdated;
             if (handler != null) handler(sender, e);
