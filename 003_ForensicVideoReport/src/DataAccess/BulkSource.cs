@@ -68,9 +68,8 @@ namespace Forensic_Video_Report.DataAccess
 
         public int IndexOf(BulkItem item)
         {
-            // The row ID stands in for the position in the collection, so positions hold only
-            // while IDs match row order.
-            return item.RowID;
+            // The ROWNUM held in the label, as VideoItemSource returns the item's Position.
+            return int.Parse(item.ItemLabel);
         }
 
         public void OnReset(int count)

@@ -273,9 +273,9 @@ namespace Forensic_Video_Report.ViewModel
                         if (toSave)
                         {
                             DialogYesNo saveDialog = new DialogYesNo(Resources.TitleSaveCase, Resources.SaveThisCaseBeforeClosingTheApplication, _TabletMode);
-                            // ExecuteSaveCase runs only when the user answers yes. Only a false
-                            // result, such as a cancelled Save As dialog, cancels the close.
-                            // Answering no closes without saving.
+                            // ExecuteSaveCase runs only when the user answers yes. A false
+                            // result, from a cancelled Save As dialog or a failed copy, cancels
+                            // the close. Answering no closes without saving.
                             if (saveDialog.ShowDialog() == true && !ExecuteSaveCase())
                             {
                                 // Abort, set handled so the dialog box does not come back up
@@ -566,6 +566,7 @@ namespace Forensic_Video_Report.ViewModel
 			catch (Exception e)
 			{
 				MessageBox.Show(String.Format("OpenCaseFunction:\r\nMessage: {0}\r\n InnerException: {1}", e.Message, e.InnerException), Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+				_dispatcher.Invoke(DispatcherPriority.Background, new Action(() => WaitSpinerVisibility = false));
 			}
 		}
 
@@ -582,6 +583,7 @@ namespace Forensic_Video_Report.ViewModel
                 return ExecuteSaveCaseAs();
             }
 
+            bool rc = false;
             try
             {
                 WaitSpinerVisibility = true;
@@ -593,6 +595,7 @@ namespace Forensic_Video_Report.ViewModel
                 if (_RecentFiles.Count > 10) _RecentFiles.RemoveAt(10);
                 System.Windows.Forms.Application.DoEvents();
                 toSave = false;
+                rc = true;
                 System.Windows.Forms.Application.DoEvents();
             }
             catch (Exception e)
@@ -602,8 +605,8 @@ namespace Forensic_Video_Report.ViewModel
 
             WaitSpinerVisibility = false;
             System.Windows.Forms.Application.DoEvents();
-            // The result is true even when the copy threw. Only the Save As path can return false.
-            return true;
+            // False when the copy threw, so a close that asked for the save does not go on.
+            return rc;
         }
 
 		public bool ExecuteSaveCaseAs()
@@ -620,6 +623,7 @@ namespace Forensic_Video_Report.ViewModel
 				{
 					if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
+						bool rc = false;
 						try
 						{
                             WaitSpinerVisibility = true;
@@ -632,6 +636,7 @@ namespace Forensic_Video_Report.ViewModel
                             if (_RecentFiles.Count > 10) _RecentFiles.RemoveAt(10);
                             SaveCaseFilename = dlg.FileName;
                             toSave = false;
+                            rc = true;
                             System.Windows.Forms.Application.DoEvents();
 						}
 						catch (Exception e)
@@ -640,7 +645,7 @@ namespace Forensic_Video_Report.ViewModel
 						}
 						WaitSpinerVisibility = false;
 						System.Windows.Forms.Application.DoEvents();
-						return true;
+						return rc;
 					}
 					else return false;
 				}
@@ -652,7 +657,7 @@ namespace Forensic_Video_Report.ViewModel
 				}
 			}
 			// False when no case exists, when no temp file exists, or when the dialog is
-			// cancelled.
+			// cancelled. A failed copy also returns false, above.
 			return false;
 		}
 

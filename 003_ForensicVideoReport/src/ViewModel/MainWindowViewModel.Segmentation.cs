@@ -298,7 +298,7 @@ namespace Forensic_Video_Report.ViewModel
                     var VideoItem = _videoitems.ElementAt(TSItem.POSITION - 1);
                     if (VideoItem != null) {
                         if (TSItem.ID != VideoItem.Id) {
-                            VideoItem = _videoitems.ElementAt(TSItem.POSITION - 2);
+                            VideoItem = _videoitems.ElementAt(Math.Max(TSItem.POSITION - 2, 0));
                             if (VideoItem != null && TSItem.ID != VideoItem.Id)
                                 VideoItem = _videoitems.FirstOrDefault(X => X.Id == TSItem.ID);
                         }
@@ -478,7 +478,7 @@ namespace Forensic_Video_Report.ViewModel
                     var VideoItem = _videoitems.ElementAt(TSItem.POSITION - 1);
                     if (VideoItem != null) {
                         if (TSItem.ID != VideoItem.Id) {
-                            VideoItem = _videoitems.ElementAt(TSItem.POSITION - 2);
+                            VideoItem = _videoitems.ElementAt(Math.Max(TSItem.POSITION - 2, 0));
                             if (VideoItem != null && TSItem.ID != VideoItem.Id)
                                 VideoItem = _videoitems.FirstOrDefault(X => X.Id == TSItem.ID);
                         }
@@ -508,7 +508,7 @@ namespace Forensic_Video_Report.ViewModel
                 var VideoItem = _videoitems.ElementAt(PositionID - 1);
                 if (VideoItem != null) {
                     if (FileID != VideoItem.Id) {
-                        VideoItem = _videoitems.ElementAt(PositionID - 2);
+                        VideoItem = _videoitems.ElementAt(Math.Max(PositionID - 2, 0));
                         if (VideoItem != null && FileID != VideoItem.Id)
                             VideoItem = _videoitems.FirstOrDefault(X => X.Id == FileID);
                     }
@@ -585,7 +585,7 @@ namespace Forensic_Video_Report.ViewModel
                             var VideoItem = _videoitems.ElementAt(PositionID - 1);
                             if (VideoItem != null) {
                                 if (FileID != VideoItem.Id) {
-                                    VideoItem = _videoitems.ElementAt(PositionID - 2);
+                                    VideoItem = _videoitems.ElementAt(Math.Max(PositionID - 2, 0));
                                     if (VideoItem != null && FileID != VideoItem.Id)
                                         VideoItem = _videoitems.FirstOrDefault(X => X.Id == FileID);
                                 }
@@ -704,7 +704,7 @@ namespace Forensic_Video_Report.ViewModel
                             var VideoItem = _videoitems.ElementAt(PositionID - 1);
                             if (VideoItem != null) {
                                 if (FileID != VideoItem.Id) {
-                                    VideoItem = _videoitems.ElementAt(PositionID - 2);
+                                    VideoItem = _videoitems.ElementAt(Math.Max(PositionID - 2, 0));
                                     if (VideoItem != null && FileID != VideoItem.Id)
                                         VideoItem = _videoitems.FirstOrDefault(X => X.Id == FileID);
                                 }

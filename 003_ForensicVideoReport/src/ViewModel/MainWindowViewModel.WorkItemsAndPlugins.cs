@@ -72,10 +72,9 @@ namespace Forensic_Video_Report.ViewModel
                     {
                         if (TSItem.ID != CurrentVideoItem.Id)
                         { // Wenn nicht finde das Element nochmal
-                            // With POSITION 1 this index is -1, and ElementAt throws. The
-                            // exception ends up in the catch block's message box instead of
-                            // falling through to the scan.
-                            CurrentVideoItem = _videoitems.ElementAt(TSItem.POSITION - 2);
+                            // With POSITION 1 there is no earlier slot, so slot 0 is read
+                            // again, and the scan by Id follows.
+                            CurrentVideoItem = _videoitems.ElementAt(Math.Max(TSItem.POSITION - 2, 0));
                             if (CurrentVideoItem != null)
                                 if (TSItem.ID != CurrentVideoItem.Id)
                                     CurrentVideoItem = (from X in _videoitems where X.Id == TSItem.ID select X).FirstOrDefault();
@@ -218,7 +217,7 @@ namespace Forensic_Video_Report.ViewModel
                             if (TheVideoItemToUpdate != null)
                                 if (libaveventclass.FileID != TheVideoItemToUpdate.Id)
                                 { // Wenn nicht finde das Element nochmal
-                                    TheVideoItemToUpdate = _videoitems.ElementAt(libaveventclass.POSITIONID - 2);
+                                    TheVideoItemToUpdate = _videoitems.ElementAt(Math.Max(libaveventclass.POSITIONID - 2, 0));
                                     if (TheVideoItemToUpdate != null)
                                         if (libaveventclass.FileID != TheVideoItemToUpdate.Id)
                                             TheVideoItemToUpdate = (from X in _videoitems where X.Id == libaveventclass.FileID select X).FirstOrDefault();
@@ -314,7 +313,7 @@ namespace Forensic_Video_Report.ViewModel
                         if (CurrentVideoItemID != TheVideoItemToUpdate.Id)
                         {
                             // Versuche es ein Stück hinter der Position
-                            TheVideoItemToUpdate = _videoitems.ElementAt(CurrentVideoItem.POSITION - 2);
+                            TheVideoItemToUpdate = _videoitems.ElementAt(Math.Max(CurrentVideoItem.POSITION - 2, 0));
                             if (TheVideoItemToUpdate != null)
                                 if (CurrentVideoItemID != TheVideoItemToUpdate.Id)
                                 {
@@ -360,7 +359,7 @@ namespace Forensic_Video_Report.ViewModel
                 {
                     if (_CurrentID != CurrentVideoItem.Id)
                     { // Wenn nicht finde das Element nochmal
-                        CurrentVideoItem = _videoitems.ElementAt(libaveventclass.POSITIONID - 2);
+                        CurrentVideoItem = _videoitems.ElementAt(Math.Max(libaveventclass.POSITIONID - 2, 0));
                         if (CurrentVideoItem != null)
                             if (_CurrentID != CurrentVideoItem.Id)
                                 CurrentVideoItem = (from X in _videoitems where X.Id == _CurrentID select X).FirstOrDefault();
@@ -407,13 +406,13 @@ namespace Forensic_Video_Report.ViewModel
             Console.WriteLine(_CurrentID + " " + PositionID + ": " + _Progress);
 
             // This uses the same three-step lookup as the other handlers: the slot at position-1,
-            // then position-2, then a scan by Id.
+            // then position-2 (slot 0 again at position 1), then a scan by Id.
             VideoItem CurrentVideoItem = _videoitems.ElementAt(PositionID - 1);
             if (CurrentVideoItem != null)
             {
                 if (_CurrentID != CurrentVideoItem.Id)
                 { // Wenn nicht finde das Element nochmal
-                    CurrentVideoItem = _videoitems.ElementAt(PositionID - 2);
+                    CurrentVideoItem = _videoitems.ElementAt(Math.Max(PositionID - 2, 0));
                     if (CurrentVideoItem != null)
                         if (_CurrentID != CurrentVideoItem.Id)
                             CurrentVideoItem = (from X in _videoitems where X.Id == _CurrentID select X).FirstOrDefault();
@@ -445,7 +444,7 @@ namespace Forensic_Video_Report.ViewModel
             {
                 if (TSItem.ID != CurrentVideoItem.Id)
                 { // Wenn nicht finde das Element nochmal
-                    CurrentVideoItem = _videoitems.ElementAt(TSItem.POSITION - 2);
+                    CurrentVideoItem = _videoitems.ElementAt(Math.Max(TSItem.POSITION - 2, 0));
                     if (CurrentVideoItem != null)
                         if (TSItem.ID != CurrentVideoItem.Id)
                             CurrentVideoItem = (from X in _videoitems where X.Id == TSItem.ID select X).FirstOrDefault();
@@ -562,14 +561,13 @@ namespace Forensic_Video_Report.ViewModel
             try
             {
                 System.Drawing.Bitmap bitmap;
-                // The WPF bitmap is round-tripped through a BMP stream to get a GDI+ Bitmap.
-                using (MemoryStream outStream = new MemoryStream())
-                {
-                    BitmapEncoder enc = new BmpBitmapEncoder();
-                    enc.Frames.Add(BitmapFrame.Create(bitmapsource));
-                    enc.Save(outStream);
-                    bitmap = new System.Drawing.Bitmap(outStream);
-                }
+                // The WPF bitmap is round-tripped through a BMP stream to get a GDI+ Bitmap. The
+                // stream stays open, as GDI+ reads it again when the Bitmap is saved or drawn.
+                MemoryStream outStream = new MemoryStream();
+                BitmapEncoder enc = new BmpBitmapEncoder();
+                enc.Frames.Add(BitmapFrame.Create(bitmapsource));
+                enc.Save(outStream);
+                bitmap = new System.Drawing.Bitmap(outStream);
                 return bitmap;
             }
             catch (Exception ex)
@@ -684,13 +682,8 @@ namespace Forensic_Video_Report.ViewModel
                             if (File.Exists(StartupDir + @"\" + TheField.InnerText))
                                 CP.Thumb = StartupDir + @"\" + TheField.InnerText;
                     }
-                    // This runs for every child node, not only for SingleMode. Any field that
-                    // follows SingleMode resets it to false, so SingleMode has effect only as the
-                    // last child.
-                    if (TheField.Name == "SingleMode" && TheField.InnerText.ToLower() == "true")
-                        CP.SingleMode = true;
-                    else
-                        CP.SingleMode = false;
+                    if (TheField.Name == "SingleMode")
+                        CP.SingleMode = TheField.InnerText.ToLower() == "true";
                 }
                 // Only plugins with an executable that was found are registered, and HasPlugins is
                 // raised once for each of them.
