@@ -966,9 +966,9 @@ namespace libavewfPlay
                 _SnapSave = false;
                 if(sender != null)
                 { 
-                // The Bitmap copy is made inside the worker thread when it starts, so _VideoPlayer
-                // and its SnapImage must still be set at that moment.
-                var tWorker = new Thread(() => SaveFrameFunction(new Bitmap(_VideoPlayer.SnapImage)));
+                // The Bitmap copy is made inside the worker thread when it starts, from the player
+                // that raised the event, which a stop or close may have cleared from _VideoPlayer.
+                var tWorker = new Thread(() => SaveFrameFunction(new Bitmap(((VideoPlayer)sender).SnapImage)));
                 tWorker.SetApartmentState(ApartmentState.STA);
                 tWorker.Start();
                 }
@@ -976,7 +976,7 @@ namespace libavewfPlay
             {
                 if (sender != null)
                 {
-                    var tWorker = new Thread(() => SnapFrameFunction(new Bitmap(_VideoPlayer.SnapImage)));
+                    var tWorker = new Thread(() => SnapFrameFunction(new Bitmap(((VideoPlayer)sender).SnapImage)));
                     tWorker.SetApartmentState(ApartmentState.STA);
                     tWorker.Start();
                 }
