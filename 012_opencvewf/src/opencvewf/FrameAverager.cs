@@ -48,6 +48,19 @@ namespace opencvewf
 		{
 			this.DestroyPlugin();
 		}
+		/// <summary>
+		/// Frees the handle and deletes the root that the last thumb call left in slot 0x0, before
+		/// the next one takes its place.
+		/// </summary>
+		private unsafe void ReleaseHandlerRoot()
+		{
+			if (*(uint*)Plugin != 0)
+			{
+				PInvokes.FreeGCHandle((void*)*(uint*)Plugin);
+				PInvokes.op_Delete((void*)*(uint*)Plugin);
+			}
+		}
+
 		private unsafe void DestroyPlugin()
 		{
 			// Native teardown runs before the roots at 0x4 and 0x0 are deleted, and any zero slot
@@ -126,6 +139,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 			
 			*(long*)((int*)Plugin + 20 /* Class field offset: 0x50*/) = (long)Position;
@@ -159,6 +173,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 
 			PInvokes.FrameAveragerNextThumb(Plugin);
@@ -188,6 +203,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 
 			PInvokes.FrameAveragerFilterThumb(Plugin);
@@ -234,6 +250,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 
 			*((int*)Plugin + 22 /* Class field offset: 0x58*/) = Frames;

@@ -113,6 +113,20 @@ namespace opencvewf
         }
 
         /// <summary>
+        /// Frees the handle and deletes the holder that the last thumb call left in slot 0, before
+        /// the next one takes its place.
+        /// </summary>
+        private unsafe void ReleaseEventHandlerHolder()
+        {
+            IntPtr ptr = *((IntPtr*) this.Plugin);
+            if (ptr != IntPtr.Zero)
+            {
+                PInvokes.FreeGCHandle(ptr.ToPointer());
+                Module1.delete((EventHandlerHolder*) ptr.ToPointer());
+            }
+        }
+
+        /// <summary>
         /// Stores a new saveeventhandler holder in slot 0 and Position at 0x48, widened to a 64-bit
         /// value. Both writes happen before Module1.ImageManipulatorGetThumb receives the block.
         /// </summary>
@@ -145,6 +159,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
+            this.ReleaseEventHandlerHolder();
             *((EventHandlerHolder**) this.Plugin) = holder;
             *((long*) (((IntPtr) this.Plugin) + 0x48)) = Position;
             Module1.ImageManipulatorGetThumb(this.Plugin);
@@ -181,6 +196,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
+            this.ReleaseEventHandlerHolder();
             *((EventHandlerHolder**) this.Plugin) = holder;
             Module1.ImageManipulatorNextThumb(this.Plugin);
         }
@@ -216,6 +232,7 @@ namespace opencvewf
                     Module1.delete(pointer);
                 }
             }
+            this.ReleaseEventHandlerHolder();
             *((EventHandlerHolder**) this.Plugin) = holder;
             Module1.ImageManipulatorFilterThumb(this.Plugin);
         }

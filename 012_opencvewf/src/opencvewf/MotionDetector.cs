@@ -55,6 +55,19 @@ namespace opencvewf
 			this.DestroyPlugin();
 		}
 
+		/// <summary>
+		/// Frees the handle and deletes the root that the last thumb call left in slot 0x0, before
+		/// the next one takes its place.
+		/// </summary>
+		private unsafe void ReleaseHandlerRoot()
+		{
+			if (*(uint*)Plugin != 0)
+			{
+				PInvokes.FreeGCHandle((void*)*(uint*)Plugin);
+				PInvokes.op_Delete((void*)*(uint*)Plugin);
+			}
+		}
+
 		private unsafe void DestroyPlugin()
 		{
 			// Native teardown runs first, while both root slots are still in place. After it, the
@@ -135,6 +148,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 			
 			*(long*)((int*)Plugin + 20 /* Class field offset: 0x50*/) = (long)Position;
@@ -166,6 +180,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 			
 			*(long*)((int*)Plugin + 20 /* Class field offset: 0x50*/) = (long)Position;
@@ -197,6 +212,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 			
 			PInvokes.MotionDetectorNextThumb(Plugin);
@@ -226,6 +242,7 @@ namespace opencvewf
 				PInvokes.op_Delete(rootPtr);
 				throw;
 			}
+			ReleaseHandlerRoot();
 			*(EventHandlerRoot**)Plugin = handlerRoot;
 			
 			PInvokes.MotionDetectorFilterThumb(Plugin);

@@ -81,7 +81,8 @@ namespace opencvewf
 
         public unsafe void DeWarpThumb(double Brightness, double Contrast, double Gamma, int Rotation, int Deinterlace, int DeinterlaceReverse, double px1, double py1, double px2, double py2, double px3, double py3, double px4, double py4, double ppx, double ppy)
         {
-            // Replaces gc with a fresh cell before the native call.
+            // Releases the old gc cell and puts a fresh one in its place before the native call.
+            ReleaseHandleCell(ref Plugin->gc);
             Plugin->gc = NewHandleCell(saveeventhandler);
             Plugin->Brightness = Brightness;
             // Maps a percent offset to a factor: 0 gives 1.0, -100 gives 0, 50 gives 1.5.
@@ -107,6 +108,7 @@ namespace opencvewf
 
         public unsafe void DeWarpThumb(double Brightness, double Contrast, double Gamma, int Rotation, int Deinterlace, int DeinterlaceReverse, double length, double rotation, double blursnr)
         {
+            ReleaseHandleCell(ref Plugin->gc);
             Plugin->gc = NewHandleCell(saveeventhandler);
             Plugin->Brightness = Brightness;
             Plugin->Contrast = (Contrast + 100.0) / 100.0;

@@ -80,6 +80,7 @@ namespace opencvewf
 
         public unsafe void SVMThumb(double Brightness, double Contrast, double Gamma, int Rotation, int Deinterlace, int DeinterlaceReverse)
         {
+            ReleaseHandleCell(ref Plugin->gc);
             Plugin->gc = NewHandleCell(saveeventhandler);
             Plugin->Brightness = Brightness;
             // 0 gives 1.0, -100 gives 0, 50 gives 1.5.
